@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no fields or behaviour.
+/// </summary>
+public class CameraScreenshot : MonoBehaviour {
+
+}
