@@ -77,7 +77,7 @@ public class GameMusicController_new : MonoBehaviour
         LastScene = Application.loadedLevelName;
         CurrentScene = GlobalScenesManager.instance.currentLevel;
         if(SavesManager.getI.getMusic() && matchedScene("preload_scene") && fromHomeNotSearchSound())
-            CallAction("chapter_"+Game.getI.lastchapter);
+            CallAction("chapter_"+Game.getI.currentChapter);
 		if(SavesManager.getI.getMusic() && !matchedScene("preload_scene") )
         {
 			// Switching from a level to a menu starts menu music only if it is not already
@@ -155,7 +155,7 @@ public class GameMusicController_new : MonoBehaviour
 		{
 		// From the main menu the next scene decides the track, since the current one is still the
 		// menu.
-		CallAction(getMusicInScene(GlobalScenesManager.instance.nextLevel));
+		CallAction(getMusicInScene(GlobalScenesManager.instance.currentLevel));
 		}
 		else
 		CallAction(getMusicInScene(CurrentScene));
@@ -192,6 +192,11 @@ public class GameMusicController_new : MonoBehaviour
         return "chapter_" + Game.getI.currentChapter;
     }
 	
+	// True when menu music plays and the scene being loaded is a level: its chapter's track starts at once.
+	bool fromHomeNotSearchSound(){
+		return LastMusic == "main_menu" && getMusicInScene(CurrentScene) != "main_menu";
+	}
+
 	bool matchedScene(string sname){
 		return Application.loadedLevelName == sname;
 	}

@@ -37,7 +37,7 @@ public class UI_Shop : MonoBehaviour
 	//---- PUBLIC ------//
 	public event Action<UI_Shop> toClose_evnt;
 
-	public static UI_Shop add(bool withAnimation = true, bool isTutorialMode_in = false, Transform toContainer = null, string newSkinName = "")
+	public static UI_Shop add(bool withAnimation = true, bool isTutorialMode_in = false, Transform toContainer = null, string newSkinName = "", string teaser_name_in = "")
 	{
 		UI_Shop layer;
 		// Reuses an existing shop found by the name "Shop", so the rename below is what makes a

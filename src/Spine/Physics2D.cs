@@ -1,12 +1,14 @@
 using UnityEngine;
 using Spine;
 
+namespace UnityEngineExtensions { }
+
 /// <summary>
 /// Emulates 3D ForceMode values on Rigidbody2D by scaling the force passed to its plain AddForce.
 /// </summary>
 public static class Physics2DExtensions
 	{
-		public static void addForce(Rigidbody2D rigidbody2D, Vector2 force,
+		public static void addForce(this Rigidbody2D rigidbody2D, Vector2 force,
 		                            ForceMode mode = ForceMode.Force)
 		{
 			// A ForceMode value not handled below applies no force.
@@ -35,7 +37,7 @@ public static class Physics2DExtensions
 			}
 		}
 
-public static void addForce(Rigidbody2D rigidbody2D_in, float x,float y,
+public static void addForce(this Rigidbody2D rigidbody2D_in, float x,float y,
 		                            ForceMode mode = ForceMode.Force)
 		{
 		addForce(rigidbody2D_in,new Vector2(x,y), mode);
