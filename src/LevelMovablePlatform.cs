@@ -136,6 +136,8 @@ public class LevelMovablePlatform : LevelObject
         maxBorder = (Vector3)points[2];
     }
 
+	protected void toMove() { toMove(null); }
+
 	/// <summary>
 	/// Toggles direction: from the last point it heads back, otherwise it follows the last
 	/// direction in ray. An interrupted move first takes its pending target as the current point.
