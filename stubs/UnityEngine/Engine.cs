@@ -68,6 +68,8 @@ namespace UnityEngine
 				Time.frameCount++;
 				Time.frameDelta = dt * Time.timeScale;
 				Time.now += Time.frameDelta;
+				MonoBehaviour[] list = behaviours.ToArray();
+				foreach (MonoBehaviour b in list) if (b.on && !b.started) StartNow(b);
 				while (fixedTime + Time.fixedDeltaTime <= Time.now + 1e-7)
 				{
 					fixedTime += Time.fixedDeltaTime;
@@ -76,8 +78,6 @@ namespace UnityEngine
 					catch (Exception e) { Report(e); }
 					finally { Time.inFixedStep = false; }
 				}
-				MonoBehaviour[] list = behaviours.ToArray();
-				foreach (MonoBehaviour b in list) if (b.on && !b.started) StartNow(b);
 				foreach (MonoBehaviour b in list)
 				{
 					if (!b.on) continue;
