@@ -23,33 +23,18 @@ public class SettingsManager : MonoBehaviour
     
     // prefs
 
-    private XmlDocument _prefs = null;
-
     /// <summary>
-    /// Loads lazily on first access, so any preference read or write can trigger loadSaves and a
-    /// disk write.
+    /// prefs.xml has one owner: this reads and saves SavesManager's document, so a change made
+    /// through either manager is kept when the other one saves.
     /// </summary>
     public XmlDocument prefs
     {
-        get
-        {
-            if (_prefs == null)
-            {
-                loadSaves();
-            }
-
-            return _prefs;
-        }
+        get { return SavesManager.getI.prefs; }
     }
 
-    /// <summary>
-    /// Each write deletes the file and then saves the whole document. If the process stops between
-    /// the two steps, no prefs.xml is left on disk.
-    /// </summary>
     public void save()
     {
-        File.Delete(Application.persistentDataPath + "/prefs.xml");
-        prefs.Save(Application.persistentDataPath + "/prefs.xml");
+        SavesManager.getI.save();
     }
 
     private string _resolutionWidth;
@@ -146,27 +131,5 @@ public class SettingsManager : MonoBehaviour
         {
             Screen.SetResolution(Screen.resolutions[Screen.resolutions.Length - 1].width, Screen.resolutions[Screen.resolutions.Length - 1].height, !getI.isWindowed);
         }
-    }
-
-    public void loadSaves()
-    {
-        _prefs = new XmlDocument();
-        // A null XmlResolver keeps external entities and DTDs from being fetched while the file
-        // loads.
-        _prefs.XmlResolver = null;
-
-        if (File.Exists(Application.persistentDataPath + "/prefs.xml"))
-        {
-            _prefs.Load(Application.persistentDataPath + "/prefs.xml");
-        }
-        else
-        {
-            // When no prefs.xml exists yet, the defaults come from the bundled system_preferences
-            // text asset. The save() below then writes them out as the user's file.
-            TextAsset prefsFile = (TextAsset)Resources.Load("system_preferences", typeof(TextAsset));
-            prefs.LoadXml(prefsFile.text);
-        }
-
-        save();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +19,14 @@ public abstract class GameTest : IDisposable
 		dataPath = Path.Combine (Path.GetTempPath (), "game-tests", Guid.NewGuid ().ToString ("N"));
 		Environment.SetEnvironmentVariable ("UNITY_PERSISTENT_DATA_PATH", dataPath);
 		Engine.Reset ();
-		// The bus first: GlobalScenesManager registers its callbacks on it when made.
-		foreach (var type in new[] { typeof(NotificationCenter), typeof(SavesManager), typeof(Game), typeof(AchievementsManager),
-			typeof(LevelsConfigManager), typeof(SettingsManager), typeof(SkinsManager), typeof(GlobalScenesManager) }) {
+		// The bus first: GlobalScenesManager registers its callbacks on it when made. Static setup runs
+		// before, so its first instance does not register on the new bus too.
+		var types = new[] { typeof(NotificationCenter), typeof(SavesManager), typeof(Game), typeof(AchievementsManager),
+			typeof(LevelsConfigManager), typeof(SettingsManager), typeof(SkinsManager), typeof(GlobalScenesManager) };
+		foreach (var type in types) {
+			RuntimeHelpers.RunClassConstructor (type.TypeHandle);
+		}
+		foreach (var type in types) {
 			renew (type);
 		}
 		Scenes.registerAll ();
