@@ -57,7 +57,40 @@ public static class Scenes
 		menu.vkontakteButton = add<tk2dUIItem> ("vkontakte_btn", t);
 		menu.overlay = add<tk2dSprite> ("overlay_sprite", t);
 
+		menu.vkontakteButton.gameObject.AddComponent<VKButton> ();
+		add<CustomURLButton> ("site_btn", t, typeof(tk2dUIItem)).customUrl = "http://www.game-publisher.example/";
+		var news = add<UI_NewSettings> ("new_settings", t);
+		news.back_one = add<tk2dSprite> ("back_one", t);
+		news.back_two = add<tk2dSprite> ("back_two", t);
+		news.continueBtn = menu.continueBtn;
+		// The menu music's playlist, kept across scenes as Master Audio keeps it.
+		if (GameObject.Find ("PlaylistController") == null) {
+			UnityEngine.Object.DontDestroyOnLoad (GameMusicController_new.GetI ());
+		}
+
 		var settings = add<UI_Settings> ("settings", t, typeof(Animator));
+		var st = settings.transform;
+		settings.closeButton = add<tk2dUIItem> ("close_btn", st);
+		settings.langButton = add<tk2dUIItem> ("lang_btn", st);
+		add<tk2dSprite> ("lang_img", settings.langButton.transform);
+		settings.resolutionButton = add<tk2dUIItem> ("resolution_btn", st);
+		settings.musicButton = toggle ("music_btn", st, "MUSIC");
+		settings.soundsButton = toggle ("sounds_btn", st, "SOUND");
+		settings.langMenu = add<UI_LangMenu> ("lang_menu", st);
+		settings.langMenu.backBtn = add<tk2dUIItem> ("back_btn", settings.langMenu.transform);
+		settings.langMenu.langs = add ("langs", settings.langMenu.transform).transform;
+		foreach (var code in "ar cs de en es fr he hr it ja ko-KR lt nl pl pt-BR ru sk sl sv tr uk zh-CHS".Split (' ')) {
+			add ("selected", add (code, settings.langMenu.langs, typeof(tk2dUIItem), typeof(BoxCollider)).transform);
+		}
+		settings.langMenu.gameObject.SetActive (false);
+		var screen = settings.resolutionMenu = add<UI_ScreenMenu> ("resolution_menu", st);
+		screen.resolutionText = add<tk2dTextMesh> ("resolution_txt", screen.transform);
+		screen.resolutionLeftButton = add<tk2dUIItem> ("left_btn", screen.transform);
+		screen.resolutionRightButton = add<tk2dUIItem> ("right_btn", screen.transform);
+		screen.windowedBtn = add<tk2dUIItem> ("windowed_btn", screen.transform, typeof(MeshRenderer));
+		screen.saveBtn = add<tk2dUIItem> ("save_btn", screen.transform);
+		screen.closeBtn = add<tk2dUIItem> ("close_btn", screen.transform);
+		screen.gameObject.SetActive (false);
 		settings.gameObject.SetActive (false);
 		menu.settings = settings;
 
@@ -66,5 +99,13 @@ public static class Scenes
 		newGame.noButton = add<tk2dUIItem> ("no_btn", newGame.transform);
 		newGame.gameObject.SetActive (false);
 		menu.uinewgame = newGame;
+	}
+
+	// A settings toggle: its label "txt" reads key_in plus ON/OFF, its icon is "img".
+	static tk2dUIItem toggle (string name_in, Transform parent_in, string key_in) {
+		var button = add<tk2dUIItem> (name_in, parent_in);
+		add<Localiz_2field> ("txt", button.transform, typeof(tk2dTextMesh)).Key = key_in;
+		add<tk2dSprite> ("img", button.transform);
+		return button;
 	}
 }
