@@ -128,7 +128,6 @@ public class LevelDoor : LevelObject
 			this.door.transform.localPosition = Vector3.MoveTowards(this.door.transform.localPosition, this.targetPosition, this.speed * Time.deltaTime);
 			yield return Time.deltaTime;
 		}
-		this.isOpened = !this.isOpened;
 		yield break;
 	}
 }

@@ -133,6 +133,7 @@ namespace UnityEngine
 			Input.Reset();
 			Screen.Reset();
 			Application.Reset();
+			PhysicsWorld.Reset();
 			Exceptions.Clear();
 		}
 

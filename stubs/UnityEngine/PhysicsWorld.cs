@@ -19,6 +19,8 @@ namespace UnityEngine
 		// Overlapping pairs of the last step, with the objects they belonged to.
 		static Dictionary<(Collider2D a, Collider2D b), (GameObject ga, GameObject gb)> contacts = new(new PairComparer());
 
+		internal static void Reset() => contacts.Clear();
+
 		internal static List<Collider2D> Colliders2D() => Engine.LiveComponents<Collider2D>().Where(c => c.enabled).ToList();
 
 		// FixedStep(0) only re-checks overlaps. A pair with a trigger gets OnTriggerEnter2D / Stay2D / Exit2D (also when a
