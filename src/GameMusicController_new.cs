@@ -78,7 +78,7 @@ public class GameMusicController_new : MonoBehaviour
         CurrentScene = GlobalScenesManager.instance.currentLevel;
         if(SavesManager.getI.getMusic() && matchedScene("preload_scene") && fromHomeNotSearchSound())
             CallAction("chapter_"+Game.getI.currentChapter);
-		if(SavesManager.getI.getMusic() && !matchedScene("preload_scene") )
+		if(SavesManager.getI.getMusic() && matchedScene("preload_scene") )
         {
 			// Switching from a level to a menu starts menu music only if it is not already
 			// playing.
