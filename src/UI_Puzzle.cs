@@ -24,6 +24,7 @@ using UnityEngine;
 		public event System.Action<UI_Puzzle> onClose_evnt;
 
     void Awake(){
+        hideRestartLayer();
     }
 
     void hideRestartLayer()

@@ -147,7 +147,7 @@ static class Prefabs
 	[ResourcePath("prefabs/UI/custom_shop_skin_descriptions/hero")]
 	static GameObject heroDescription() { return go("hero", null, typeof(tk2dTextMesh)); }
 
-	// The back and shop buttons call private UI_Puzzle methods that no code subscribes, so none are built here.
+	// No code subscribes the back and shop buttons: each names its private UI_Puzzle handler as its click message.
 	[ResourcePath("prefabs/UI/Puzzle")]
 	static GameObject puzzle()
 	{
@@ -159,6 +159,12 @@ static class Prefabs
 		GameObject pieces = go("puzzle", g);
 		for (int i = 1; i <= 12; i++) go("fr_" + i, pieces, typeof(tk2dSprite));
 		hidden(go("shop_overlay", g, typeof(tk2dSprite), typeof(BoxCollider)));
+		foreach (string b in new[] { "back", "shop" })
+		{
+			tk2dUIItem item = button(g, b + "_btn");
+			item.sendMessageTarget = g;
+			item.SendMessageOnClickMethodName = "on" + char.ToUpper(b[0]) + b.Substring(1) + "BtnClicked";
+		}
 		return g;
 	}
 

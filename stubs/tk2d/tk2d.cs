@@ -1,5 +1,6 @@
 // Stand-in for 2D Toolkit (not served by any registry): stored sprite/text values and scriptable UI item events, no drawing.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public class tk2dSpriteDefinition
@@ -80,6 +81,9 @@ public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnDown, OnUp, OnHoverOver, OnHoverOut;
 	public event Action<tk2dUIItem> OnUpUIItem;
+	// Set in a prefab: a method of the target's script called on click (the only wiring UI_Puzzle's buttons have).
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = "";
 
 	// Like a real touch: only an enabled item on an active object, whose collider (if any) is enabled.
 	bool Live()
@@ -95,6 +99,9 @@ public class tk2dUIItem : MonoBehaviour
 		if (!Live()) return;
 		if (OnUp != null) OnUp();
 		if (OnUpUIItem != null) OnUpUIItem(this);
+		MonoBehaviour target = sendMessageTarget == null ? null : sendMessageTarget.GetComponent<MonoBehaviour>();
+		if (target != null && SendMessageOnClickMethodName != "")
+			target.GetType().GetMethod(SendMessageOnClickMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(target, null);
 	}
 
 	public void SimulateClick() { SimulateDown(); SimulateUp(); }
