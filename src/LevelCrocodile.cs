@@ -84,9 +84,6 @@ public class LevelCrocodile : LevelObject, ILevelEnemy
 		if (count == 1)
 		{
 			AchievementsManager.instance.CounterToAchievements("Crocodile_1_Times");
-			// On the first catch removeBob runs at once and again after the move, so levelFailed
-			// is called twice.
-			removeBob();
 		}
 		StartCoroutine("moveBob");
 	}

@@ -85,7 +85,6 @@ public class LevelSpider : LevelObject, ILevelEnemy
 		if (count == 1)
 		{
 			AchievementsManager.instance.CounterToAchievements("Spider_1_Times");
-			this.removeBob();
 		}
 		PlaySound("Spider_GettingBobDownInWeb");
 		bob.levelFailed(delayForLevelFail);

@@ -9,6 +9,8 @@ public class SkeletonDataAsset : ScriptableObject
 	public AnimationStateData GetAnimationStateData() { return new AnimationStateData(GetSkeletonData(false)); }
 }
 
+// Drawn through a MeshRenderer, which AddComponent brings along.
+[RequireComponent(typeof(MeshRenderer))]
 public class SkeletonRenderer : MonoBehaviour
 {
 	public SkeletonDataAsset skeletonDataAsset;
