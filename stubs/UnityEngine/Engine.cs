@@ -78,7 +78,8 @@ namespace UnityEngine
 					catch (Exception e) { Report(e); }
 					finally { Time.inFixedStep = false; }
 				}
-				foreach (MonoBehaviour b in list)
+				// One enabled during the Update pass gets its first Update next frame, as in Unity.
+				foreach (MonoBehaviour b in Array.FindAll(list, b => b.on))
 				{
 					if (!b.on) continue;
 					if (!b.started) StartNow(b);
