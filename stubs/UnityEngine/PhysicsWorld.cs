@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine (not served by any registry): each fixed step moves dynamic bodies by their velocity and
-// sends the 2D trigger/collision messages for overlapping colliders (no forces, gravity or collision response).
+// Stand-in for UnityEngine (not served by any registry): each fixed step moves dynamic bodies by their velocity, pulls
+// hinged objects to their connected bodies and sends the 2D trigger/collision messages for overlapping colliders
+// (no forces, gravity or collision response).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,14 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody2D rb in Engine.LiveComponents<Rigidbody2D>().ToList())
 				if (!rb.isKinematic && dt != 0f) rb.transform.position += (Vector3)(rb.velocity * dt);
+			// A hinge (both anchors at the origins) brings its object to the connected body, which keeps its place.
+			foreach (HingeJoint2D j in Engine.LiveComponents<HingeJoint2D>().ToList())
+			{
+				if (!j.enabled || j.connectedBody == null) continue;
+				Vector3 at = j.connectedBody.transform.position;
+				j.transform.position = new Vector3(at.x, at.y, j.transform.position.z);
+				j.connectedBody.transform.position = at;
+			}
 			List<Collider2D> live = Colliders2D();
 			var now = new Dictionary<(Collider2D a, Collider2D b), (GameObject ga, GameObject gb)>(new PairComparer());
 			var calls = new List<(GameObject go, string msg, object arg)>();
