@@ -7,12 +7,6 @@ using static Objects3Scene;
 
 public class Objects3StoryTests : GameTest
 {
-	public override void Dispose () {
-		Steamworks.SteamAPI.initSucceeds = false;
-		base.Dispose ();
-		Steamworks.SteamUserStats.achievements.Clear ();
-	}
-
 	static string anim (Component c_in) {
 		return c_in.graphics ().AnimationName;
 	}

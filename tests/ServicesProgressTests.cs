@@ -21,11 +21,6 @@ public class ServicesProgressTests : GameTest
 		return doc.OuterXml;
 	}
 
-	public override void Dispose () {
-		SteamAPI.initSucceeds = false;
-		base.Dispose ();
-	}
-
 	[Fact]
 	public void levelResultsKeepBestStarsAndUnlockLevelsBonusAndChapters () {
 		var saves = SavesManager.getI;

@@ -119,7 +119,9 @@ namespace UnityEngine
 			pendingLoad = null;
 			building = 0;
 			inFrame = false;
-			foreach (GameObject g in objects.ToArray()) if ((object)g.transform.parentT == null) DestroyNow(g);
+			// Repeated, since an OnDestroy may make a new object (e.g. a manager reached through its Instance).
+			for (int pass = 0; pass < 3; pass++)
+				foreach (GameObject g in objects.ToArray()) if ((object)g.transform.parentT == null) DestroyNow(g);
 			objects.Clear();
 			behaviours.Clear();
 			invokes.Clear();

@@ -19,6 +19,9 @@ public abstract class GameTest : IDisposable
 		dataPath = Path.Combine (Path.GetTempPath (), "game-tests", Guid.NewGuid ().ToString ("N"));
 		Environment.SetEnvironmentVariable ("UNITY_PERSISTENT_DATA_PATH", dataPath);
 		Engine.Reset ();
+		// Steam is signed out unless a test's own call says otherwise.
+		Steamworks.SteamAPI.initSucceeds = false;
+		Steamworks.SteamUserStats.achievements.Clear ();
 		// The bus first: GlobalScenesManager registers its callbacks on it when made. Static setup runs
 		// before, so its first instance does not register on the new bus too.
 		var types = new[] { typeof(NotificationCenter), typeof(SavesManager), typeof(Game), typeof(AchievementsManager),
