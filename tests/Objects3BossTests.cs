@@ -150,7 +150,8 @@ public class Objects3BossTests : GameTest
 		Engine.Run (1.1f);
 		Assert.Equal ("fly", anim (rocket));
 		Assert.Equal (new Vector2 (0f, 7f), rocket.rigidbody2D.velocity);
-		moveTo (rocket, 2f, 11.5f);
+		// It flies up by itself and leaves through the sky.
+		runUntil (() => destroyed.Count > 0, 2f);
 		Assert.Single (destroyed);
 		Assert.False ((destroyed[0] as LevelRocketForKvaker).toBoss);
 		frames ();

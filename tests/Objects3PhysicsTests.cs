@@ -282,6 +282,8 @@ public class Objects3PhysicsTests : GameTest
 		Assert.False (vacuum.transform.FindChild ("colliders").gameObject.activeSelf);
 		Engine.Run (0.5f);
 		Assert.False (bowl.isKinematic);
+		// Held still while kinematic; the gravity the stand-in lacks takes it down again.
+		bowl.velocity = new Vector2 (0f, -10f);
 		runUntil (() => bowl.isKinematic, 1f);
 		Assert.Equal ("drops", GameObject.Find ("wear2").transform.graphics ().AnimationName);
 		Assert.Equal (new[] { "pants_fall", "pants_fall" }, sounds);

@@ -11,7 +11,13 @@ namespace UnityEngine
 	{
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
-		public bool isKinematic { get; set; }
+		// Kinematic bodies still move by their velocity; becoming kinematic stops the body (the game holds objects so).
+		bool kinematic;
+		public bool isKinematic
+		{
+			get { return kinematic; }
+			set { if (value && !kinematic) { velocity = Vector2.zero; angularVelocity = 0f; } kinematic = value; }
+		}
 		public bool fixedAngle { get; set; }
 		public float mass { get; set; } = 1f;
 
