@@ -98,4 +98,19 @@ public class PartsSoundTests : GameTest
 		Assert.False (menu.langs.Find ("en/selected").gameObject.activeSelf);
 		Assert.Empty (Engine.Exceptions);
 	}
+
+	[Fact]
+	public void languageButtonStepsThroughTheLanguagesAndWraps () {
+		tk2dUIItem button = null;
+		Engine.Build (() => button = Scenes.add<tk2dUIItem> ("lang_button", null, typeof(BaseUIButton)));
+		frames ();
+		var langs = LanguageManager.Instance.AvailableLanguages;
+		LanguageManager.Instance.ChangeLanguage ("en");
+		button.SimulateClick ();
+		Assert.Equal (langs [langs.IndexOf ("en") + 1], LanguageManager.Instance.language);
+		LanguageManager.Instance.ChangeLanguage (langs [langs.Count - 1]);
+		button.SimulateClick ();
+		Assert.Equal (langs [0], LanguageManager.Instance.language);
+		Assert.Empty (Engine.Exceptions);
+	}
 }
