@@ -6,24 +6,11 @@ using UnityEngine;
 // a record of posted notifications.
 public static class Objects1Scene
 {
-	// A level object as a scene holds it: its LevelItem (an events object when events are given) and the script.
+	// A level object as a scene holds it (LevelScene.item), at its parent's place.
 	public static T item<T> (string name_in, Transform parent_in = null, string[] own_in = null, string[] send_in = null) where T : Component {
-		var go = child (name_in, parent_in);
-		var li = go.AddComponent<LevelItem> ();
-		li.isEventsObject = own_in != null || send_in != null;
-		li.ownEvents = pad (own_in);
-		li.sendEvents = pad (send_in);
-		li.ownEventsEnable = Array.ConvertAll (li.ownEvents, e => e != "");
-		li.sendEventsEnable = Array.ConvertAll (li.sendEvents, e => e != "");
-		return go.AddComponent<T> ();
-	}
-
-	static string[] pad (string[] events_in) {
-		var all = new string[] { "", "", "", "", "" };
-		if (events_in != null) {
-			Array.Copy (events_in, all, events_in.Length);
-		}
-		return all;
+		var t = LevelScene.item<T> (name_in, parent_in, own_in, send_in);
+		t.transform.localPosition = Vector3.zero;
+		return t;
 	}
 
 	// A child at its parent's place (Scenes.add keeps the world position, the origin).
