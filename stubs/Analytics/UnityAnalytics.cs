@@ -3,24 +3,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Cloud.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized }
-
 	public static class UnityAnalytics
 	{
-		public static string projectId;
+		static string projectId;
 		public static readonly List<KeyValuePair<string, Dictionary<string, object>>> events = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
-		public static AnalyticsResult StartSDK(string appId)
-		{
-			projectId = appId;
-			return AnalyticsResult.Ok;
-		}
+		public static void StartSDK(string appId) { projectId = appId; }
 
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		// Kept only once the SDK is started.
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			if (projectId == null) return AnalyticsResult.NotInitialized;
-			events.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, new Dictionary<string, object>(eventData)));
-			return AnalyticsResult.Ok;
+			if (projectId != null) events.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, new Dictionary<string, object>(eventData)));
 		}
 	}
 }

@@ -6,9 +6,7 @@ using UnityEngine;
 
 public class LanguageManager : MonoBehaviour
 {
-	public delegate void ChangeLanguageEventHandler(LanguageManager thisLanguageManager);
-
-	public ChangeLanguageEventHandler OnChangeLanguage;
+	public Action<LanguageManager> OnChangeLanguage;
 	public string language = "en";
 	public List<string> AvailableLanguages = new List<string>();
 	Dictionary<string, string> texts = new Dictionary<string, string>();

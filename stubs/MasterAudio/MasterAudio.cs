@@ -1,4 +1,4 @@
-// Stand-in for Master Audio (not served by any registry): plays no sound; it keeps every request so the game's state can be read back.
+// Stand-in for Master Audio (not served by any registry): plays no sound; it keeps the events received and the playlist state so they can be read back.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,29 +6,16 @@ public class MasterAudio : MonoBehaviour
 {
 	public enum CustomEventReceiveMode { Always }
 
-	public static readonly List<string> customEvents = new List<string>();
-	public static readonly List<string> createdEvents = new List<string>();
-	public static readonly List<string> deletedEvents = new List<string>();
-	public static readonly List<string> stoppedSounds = new List<string>();
+	static readonly HashSet<string> customEvents = new HashSet<string>();
 
-	public static void CreateCustomEvent(string customEventName, CustomEventReceiveMode eventReceiveMode, float distanceThreshold, bool errorOnDuplicate = true)
+	public static void CreateCustomEvent(string customEventName, CustomEventReceiveMode eventReceiveMode, float distanceThreshold, bool errorOnDuplicate)
 	{
-		createdEvents.Add(customEventName);
-		if (customEvents.Contains(customEventName))
-		{
-			if (errorOnDuplicate) Debug.LogError("Custom event '" + customEventName + "' already exists.");
-			return;
-		}
-		customEvents.Add(customEventName);
+		if (!customEvents.Add(customEventName) && errorOnDuplicate) Debug.LogError("Custom event '" + customEventName + "' already exists.");
 	}
 
-	public static void DeleteCustomEvent(string customEventName)
-	{
-		deletedEvents.Add(customEventName);
-		customEvents.Remove(customEventName);
-	}
+	public static void DeleteCustomEvent(string customEventName) { customEvents.Remove(customEventName); }
 
-	public static void StopAllOfSound(string sType) { stoppedSounds.Add(sType); }
+	public static void StopAllOfSound(string sType) { }
 }
 
 public class EventSounds : MonoBehaviour
@@ -54,7 +41,7 @@ public class EventSounds : MonoBehaviour
 
 public class PlaylistController : MonoBehaviour
 {
-	public bool ControllerIsReady { get; set; } = true;
+	public bool ControllerIsReady => true;
 	public string currentSong;
 	public bool isPaused;
 }

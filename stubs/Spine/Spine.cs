@@ -15,9 +15,7 @@ namespace Spine
 		public string name;
 		public EventData(string name) { this.name = name; }
 		public string Name { get { return name; } }
-		public string String { get; set; }
-		public int Int { get; set; }
-		public float Float { get; set; }
+		public string String { get; }
 	}
 
 	public class Event
@@ -30,20 +28,12 @@ namespace Spine
 
 	public class Animation
 	{
-		// Duration given to every animation of data that lists none.
-		public static float DefaultDuration = 1f;
 		public string name;
 		public float duration;
 		public List<Event> events = new List<Event>();
 		public Animation(string name, float duration) { this.name = name; this.duration = duration; }
-		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
 
-		public Animation AddEvent(float time, string eventName, string s = null, int i = 0, float f = 0)
-		{
-			events.Add(new Event(time, new EventData(eventName) { String = s, Int = i, Float = f }));
-			return this;
-		}
+		public void AddEvent(float time, string eventName) { events.Add(new Event(time, new EventData(eventName))); }
 
 		// Index of the first key (keys are step floats apart, time first) whose time is past target.
 		public static int binarySearch(float[] values, float target, int step)
@@ -66,28 +56,26 @@ namespace Spine
 
 	public class SlotData
 	{
-		public SlotData(string name) { Name = name; }
-		public string Name { get; private set; }
 		public string AttachmentName { get; set; }
 	}
 
 	public class SkeletonData
 	{
 		public List<Skin> skins = new List<Skin> { new Skin("default") };
-		// Empty = placeholder data: every name is an animation of DefaultDuration without events.
+		// Empty = placeholder data: every name is an animation of one second without events.
 		public List<Animation> animations = new List<Animation>();
 		readonly Dictionary<string, SlotData> slots = new Dictionary<string, SlotData>();
 
 		public Animation FindAnimation(string name)
 		{
-			if (animations.Count == 0) return new Animation(name, Animation.DefaultDuration);
+			if (animations.Count == 0) return new Animation(name, 1f);
 			return animations.Find(a => a.name == name);
 		}
 
 		public SlotData FindSlot(string name)
 		{
 			SlotData s;
-			if (!slots.TryGetValue(name, out s)) slots[name] = s = new SlotData(name);
+			if (!slots.TryGetValue(name, out s)) slots[name] = s = new SlotData();
 			return s;
 		}
 
@@ -148,10 +136,9 @@ namespace Spine
 
 	public class AnimationState
 	{
-		public delegate void StartEndDelegate(AnimationState state, int trackIndex);
 		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 		public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
-		public event StartEndDelegate End;
+		public event Action<AnimationState, int> End;
 		public event CompleteDelegate Complete;
 		public event EventDelegate Event;
 

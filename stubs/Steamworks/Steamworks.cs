@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET (not served by any registry): no Steam client; it keeps what the game asked of it.
+// Stand-in for Steamworks.NET (not served by any registry): no Steam client; it keeps the achievements set while signed in.
 using System.Collections.Generic;
 using System.Text;
 
@@ -15,37 +15,27 @@ namespace Steamworks
 	public static class SteamAPI
 	{
 		public static bool initSucceeds;
-		public static bool IsInitialized { get; private set; }
-		public static int runCallbacksCount;
-		public static bool Init() { return IsInitialized = initSucceeds; }
+		internal static bool initialized;
+		public static bool Init() { return initialized = initSucceeds; }
 		// No Steam client here: a real app id would be relaunched through Steam; the invalid id 0 is not.
 		public static bool RestartAppIfNecessary(AppId_t unOwnAppID) { return unOwnAppID.m_AppId != 0; }
-		public static void RunCallbacks() { runCallbacksCount++; }
-		public static void Shutdown() { IsInitialized = false; }
+		public static void RunCallbacks() { }
+		public static void Shutdown() { initialized = false; }
 	}
 
 	public static class SteamClient
 	{
-		public static SteamAPIWarningMessageHook_t warningHook;
-		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { warningHook = pFunction; }
+		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { }
 	}
 
 	public static class SteamUserStats
 	{
 		public static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
-		public static int storeStatsCount;
-		public static bool SetAchievement(string pchName)
+		public static void SetAchievement(string pchName)
 		{
-			if (!SteamAPI.IsInitialized) return false;
-			achievements[pchName] = true;
-			return true;
+			if (SteamAPI.initialized) achievements[pchName] = true;
 		}
-		public static bool StoreStats()
-		{
-			if (!SteamAPI.IsInitialized) return false;
-			storeStatsCount++;
-			return true;
-		}
+		public static void StoreStats() { }
 	}
 
 	public static class Packsize

@@ -32,8 +32,7 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) => Engine.RequestLoad(name);
 		public static void LoadLevel(int index) => Engine.RequestLoad(Engine.SceneName(index));
-		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
+		public static void LoadLevelAsync(string name) => LoadLevel(name);
 		public static void Quit() { quitRequested = true; }
 		public static void OpenURL(string url) { openedURLs.Add(url); }
 
@@ -60,7 +59,7 @@ namespace UnityEngine
 		public static Resolution currentResolution => modes[modes.Length - 1];
 		public static int width { get; private set; }
 		public static int height { get; private set; }
-		public static bool fullScreen { get; set; }
+		public static bool fullScreen { get; private set; }
 		public static bool showCursor { get; set; }
 		static Screen() { Reset(); }
 
@@ -71,11 +70,7 @@ namespace UnityEngine
 			fullScreen = fullscreen;
 		}
 
-		internal static void Reset()
-		{
-			SetResolution(currentResolution.width, currentResolution.height, true);
-			showCursor = true;
-		}
+		internal static void Reset() => SetResolution(currentResolution.width, currentResolution.height, true);
 	}
 
 	// The host queues presses and releases; they take effect at the start of the next frame, and Down/Up last that frame.
@@ -87,10 +82,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool anyKeyDown => down.Count > 0;
-		public static bool GetKey(KeyCode key) => held.Contains((int)key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains((int)key);
-		public static bool GetKeyUp(KeyCode key) => up.Contains((int)key);
-		public static bool GetMouseButton(int button) => held.Contains(Mouse(button));
 		public static bool GetMouseButtonDown(int button) => down.Contains(Mouse(button));
 		public static bool GetMouseButtonUp(int button) => up.Contains(Mouse(button));
 
@@ -150,7 +142,7 @@ namespace UnityEngine
 			{
 				string ext = Path.GetExtension(f);
 				if (ext == ".cs" || ext == ".meta" || !string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase)) continue;
-				return new TextAsset(File.ReadAllText(f), File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) };
+				return new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) };
 			}
 			return null;
 		}

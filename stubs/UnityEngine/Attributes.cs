@@ -24,21 +24,14 @@ namespace UnityEngine
 		public ResourcePath(string path) { this.path = path; }
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-	}
+	public enum KeyCode { Escape = 27, Space = 32 }
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
 
+	// Only the names the game maps to a language code (it reads them through ToString), and English.
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
-		Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+		Arabic, Chinese, Czech, Dutch, English, French, German, Hebrew, Italian, Japanese, Korean, Lithuanian, Polish,
+		Portuguese, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Turkish, Ukrainian, ChineseSimplified, ChineseTraditional
 	}
 }

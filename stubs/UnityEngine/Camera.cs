@@ -7,19 +7,13 @@ namespace UnityEngine
 		public float pixelWidth => Screen.width;
 		public float pixelHeight => Screen.height;
 
-		// The first enabled camera tagged "MainCamera", else the first enabled one.
+		// No object is tagged here, so the first enabled camera.
 		public static Camera main
 		{
 			get
 			{
-				Camera first = null;
-				foreach (Camera c in Engine.LiveComponents<Camera>())
-				{
-					if (!c.enabled) continue;
-					if (c.gameObject.tag == "MainCamera") return c;
-					first ??= c;
-				}
-				return first;
+				foreach (Camera c in Engine.LiveComponents<Camera>()) if (c.enabled) return c;
+				return null;
 			}
 		}
 

@@ -8,11 +8,10 @@ namespace UnityEngine
 		internal GameObject go;
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
-		public string tag { get => go.tag; set => go.tag = value; }
 		public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public Renderer renderer => go.GetComponent<Renderer>();
+		public MeshRenderer renderer => go.GetComponent<MeshRenderer>();
 	}
 
 	public class Behaviour : Component
@@ -52,19 +51,17 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == methodName);
 
-		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-		public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, methodName, false, null);
-		public Coroutine StartCoroutine(string methodName, object value) => Engine.StartCoroutine(this, methodName, true, value);
+		public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+		public void StartCoroutine(string methodName) => Engine.StartCoroutine(this, methodName, false, null);
+		public void StartCoroutine(string methodName, object value) => Engine.StartCoroutine(this, methodName, true, value);
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.name == methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(c => ReferenceEquals(c.owner, this));
 	}
 
-	public class Renderer : Component
+	public class MeshRenderer : Component
 	{
 		public bool enabled { get; set; } = true;
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public class Animator : Behaviour
 	{
@@ -73,23 +70,21 @@ namespace UnityEngine
 		public void Play(string stateName) { lastState = stateName; }
 	}
 
+	// Nothing reads the particle settings back.
 	public class ParticleSystem : Component
 	{
-		public bool loop { get; set; } = true;
-		public float emissionRate { get; set; } = 10f;
-		public bool isPlaying { get; private set; } = true;
-		public void Stop() { isPlaying = false; }
+		public bool loop;
+		public float emissionRate;
+		public void Stop() { }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	internal sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal string name;
@@ -97,11 +92,5 @@ namespace UnityEngine
 		internal double resumeAt;
 		internal int lastFrame = -1;
 		internal bool done;
-	}
-
-	public sealed class AsyncOperation : YieldInstruction
-	{
-		public bool isDone => true;
-		public float progress => 1f;
 	}
 }

@@ -14,8 +14,7 @@ namespace UnityEngine
 		internal static float frameDelta;
 		internal static bool inFixedStep;
 		public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-		public static float time => (float)now;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime => 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 	}
@@ -28,7 +27,7 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<(Object obj, double due)> pendingDestroys = new List<(Object, double)>();
+		static readonly List<Object> pendingDestroys = new List<Object>();
 		static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static int building, assetDepth;
@@ -87,29 +86,28 @@ namespace UnityEngine
 				}
 				RunInvokes();
 				RunCoroutines();
-				foreach (var p in pendingDestroys.ToArray())
-					if (p.due <= Time.now)
-					{
-						pendingDestroys.Remove(p);
-						DestroyNow(p.obj);
-					}
+				foreach (Object o in pendingDestroys.ToArray())
+				{
+					pendingDestroys.Remove(o);
+					DestroyNow(o);
+				}
 			}
 			finally { inFrame = false; }
 			LoadPending();
 		}
 
-		public static void Run(float seconds, float dt = 1f / 60f)
+		public static void Run(float seconds)
 		{
-			for (double t = 0; t < seconds - 1e-6; t += dt) Frame(dt);
+			for (double t = 0; t < seconds - 1e-6; t += 1f / 60f) Frame();
 		}
 
-		public static bool RunUntil(Func<bool> cond, float maxSeconds = 30f, float dt = 1f / 60f)
+		public static bool RunUntil(Func<bool> cond, float maxSeconds)
 		{
-			for (double t = 0; ; t += dt)
+			for (double t = 0; ; t += 1f / 60f)
 			{
 				if (cond()) return true;
 				if (t >= maxSeconds - 1e-6) return false;
-				Frame(dt);
+				Frame();
 			}
 		}
 
@@ -132,7 +130,6 @@ namespace UnityEngine
 			Time.frameDelta = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
-			Time.fixedDeltaTime = 0.02f;
 			Input.Reset();
 			Screen.Reset();
 			Application.Reset();
@@ -220,31 +217,30 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, string method, bool withArg, object arg)
+		internal static void StartCoroutine(MonoBehaviour owner, string method, bool withArg, object arg)
 		{
 			MethodInfo m = FindMethod(owner.GetType(), method, withArg ? 1 : 0) ?? FindMethod(owner.GetType(), method, withArg ? 0 : 1);
 			if (m == null)
 			{
 				Debug.LogError("Coroutine '" + method + "' couldn't be started!");
-				return null;
+				return;
 			}
 			object[] args = m.GetParameters().Length == 1 ? new[] { arg } : null;
-			if (!owner.gameObject.activeInHierarchy) return StartCoroutine(owner, null, method);
-			return Invoke(owner, m, args) is IEnumerator e ? StartCoroutine(owner, e, method) : null;
+			if (!owner.gameObject.activeInHierarchy) StartCoroutine(owner, null, method);
+			else if (Invoke(owner, m, args) is IEnumerator e) StartCoroutine(owner, e, method);
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-				return null;
+				return;
 			}
-			if (routine == null) return null;
+			if (routine == null) return;
 			var c = new Coroutine { owner = owner, routine = routine, name = name };
 			coroutines.Add(c);
 			Step(c);
-			return c;
 		}
 
 		static void Step(Coroutine c)
@@ -274,11 +270,12 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines) if (which(c)) c.done = true;
 		}
 
-		internal static void Destroy(Object obj, float delay)
+		// During a frame the object goes at the frame's end.
+		internal static void Destroy(Object obj)
 		{
 			if ((object)obj == null || obj.destroyed) return;
-			if (delay <= 0f && !inFrame) DestroyNow(obj);
-			else pendingDestroys.Add((obj, Time.now + Math.Max(0f, delay)));
+			if (!inFrame) DestroyNow(obj);
+			else pendingDestroys.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -352,7 +349,7 @@ namespace UnityEngine
 				pendingLoad = null;
 				foreach (GameObject g in objects.ToArray())
 					if ((object)g.transform.parentT == null && !g.keepOnLoad) DestroyNow(g);
-				pendingDestroys.RemoveAll(p => p.obj.destroyed);
+				pendingDestroys.RemoveAll(o => o.destroyed);
 				int index = scenes.FindIndex(s => s.name == name);
 				Application.loadedLevelName = name;
 				Application.loadedLevel = index;
@@ -385,7 +382,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
 		{
-			var g = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+			var g = new GameObject(src.name);
 			g.activeFlag = src.activeFlag;
 			g.transform.CopyLocal(src.transform);
 			map[src] = g;

@@ -19,9 +19,8 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public static implicit operator bool(Object o) => !Dead(o);
 
-		public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-		public static void DestroyObject(Object obj) => Engine.Destroy(obj, 0f);
+		public static void Destroy(Object obj) => Engine.Destroy(obj);
+		public static void DestroyObject(Object obj) => Engine.Destroy(obj);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target)
@@ -51,25 +50,19 @@ namespace UnityEngine
 		internal Object ShallowCopy() => (Object)MemberwiseClone();
 	}
 
-	public class ScriptableObject : Object { }
-
 	public class TextAsset : Object
 	{
 		public string text { get; }
-		public byte[] bytes { get; }
-		internal TextAsset(string text, byte[] bytes) { this.text = text; this.bytes = bytes; }
+		internal TextAsset(string text) { this.text = text; }
 	}
 
 	public partial class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeFlag = true, isAsset, keepOnLoad;
-		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -135,7 +128,7 @@ namespace UnityEngine
 			foreach (GameObject g in Engine.objects) if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Engine.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
+		// No object is tagged here.
+		public static GameObject[] FindGameObjectsWithTag(string tag) => new GameObject[0];
 	}
 }

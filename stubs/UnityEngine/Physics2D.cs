@@ -28,9 +28,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Joint2D : Behaviour { public Rigidbody2D connectedBody { get; set; } }
-	public class AnchoredJoint2D : Joint2D { }
-	public class HingeJoint2D : AnchoredJoint2D { }
+	public class HingeJoint2D : Behaviour { public Rigidbody2D connectedBody { get; set; } }
 	public class PhysicsMaterial2D : Object { }
 
 	// World shape: centred on the transform's position, scaled by the parents' scales; rotation ignored.

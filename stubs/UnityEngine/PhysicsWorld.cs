@@ -29,7 +29,7 @@ namespace UnityEngine
 		internal static void FixedStep(float dt)
 		{
 			foreach (Rigidbody2D rb in Engine.LiveComponents<Rigidbody2D>().ToList())
-				if (dt != 0f) rb.transform.position += (Vector3)(rb.velocity * dt);
+				if (dt != 0f) rb.transform.position += new Vector3(rb.velocity.x * dt, rb.velocity.y * dt, 0f);
 			// A hinge (both anchors at the origins) brings its object to the connected body, which keeps its place.
 			foreach (HingeJoint2D j in Engine.LiveComponents<HingeJoint2D>().ToList())
 			{

@@ -39,11 +39,7 @@ namespace UnityEngine
 			get => parentT == null ? lr : parentT.rotation * lr;
 			set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
-		public Vector3 eulerAngles
-		{
-			get => parentT == null ? localEulerAngles : rotation.eulerAngles;
-			set { if (parentT == null) localEulerAngles = value; else rotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles => parentT == null ? localEulerAngles : rotation.eulerAngles;
 		public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -59,11 +55,11 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public Transform root => parentT == null ? this : parentT.root;
 
-		public void SetParent(Transform p) => SetParent(p, true);
-		public void SetParent(Transform p, bool worldPositionStays)
+		// Setting it keeps the world position, rotation and scale.
+		public Transform parent { get => parentT; set => SetParent(value); }
+		void SetParent(Transform p)
 		{
 			if ((object)p != null && p.destroyed) p = null;
 			if (ReferenceEquals(p, parentT)) return;
@@ -73,14 +69,11 @@ namespace UnityEngine
 			parentT?.children.Remove(this);
 			parentT = p;
 			p?.children.Add(this);
-			if (worldPositionStays)
-			{
-				position = wp;
-				Quaternion nr = p == null ? wr : Quaternion.Inverse(p.rotation) * wr;
-				if (System.Math.Abs(nr.x - lr.x) + System.Math.Abs(nr.y - lr.y) + System.Math.Abs(nr.z - lr.z) + System.Math.Abs(nr.w - lr.w) > 1e-6f) localRotation = nr;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-			}
+			position = wp;
+			Quaternion nr = p == null ? wr : Quaternion.Inverse(p.rotation) * wr;
+			if (System.Math.Abs(nr.x - lr.x) + System.Math.Abs(nr.y - lr.y) + System.Math.Abs(nr.z - lr.z) + System.Math.Abs(nr.w - lr.w) > 1e-6f) localRotation = nr;
+			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+			ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
 			Engine.Sync(gameObject, true);
 		}
 		internal void AddChildRaw(Transform child)

@@ -79,7 +79,9 @@ public class tk2dCamera : MonoBehaviour
 
 public class tk2dUIItem : MonoBehaviour
 {
-	public event Action OnDown, OnUp, OnHoverOver, OnHoverOut;
+	public event Action OnDown, OnUp, OnHoverOver;
+	// Nothing here moves the pointer off an item.
+	public event Action OnHoverOut { add { } remove { } }
 	public event Action<tk2dUIItem> OnUpUIItem;
 	// Set in a prefab: a method of the target's script called on click (the only wiring UI_Puzzle's buttons have).
 	public GameObject sendMessageTarget;
@@ -106,5 +108,4 @@ public class tk2dUIItem : MonoBehaviour
 
 	public void SimulateClick() { SimulateDown(); SimulateUp(); }
 	public void SimulateHoverOver() { if (Live() && OnHoverOver != null) OnHoverOver(); }
-	public void SimulateHoverOut() { if (Live() && OnHoverOut != null) OnHoverOut(); }
 }
