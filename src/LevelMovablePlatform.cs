@@ -203,15 +203,12 @@ public class LevelMovablePlatform : LevelObject
 		StartCoroutine("movePlatform");
 	}
 
-	/// <summary>
-	/// Appends to currentWay without creating it; callers must have set currentWay to a list first,
-	/// as toMove does.
-	/// </summary>
 	protected void toMoveFrontTillEnd(UnityEngine.Object sender_in)
 	{
 		ray = "front";
 		if (currentPoint >= (points.Count - 1))
 			return;
+		currentWay = currentWay ?? new System.Collections.ArrayList();
 		for (int i = currentPoint + 1; i < points.Count; i ++)
 		{
 			System.Collections.Hashtable currentHash = new System.Collections.Hashtable();
@@ -228,6 +225,7 @@ public class LevelMovablePlatform : LevelObject
 		ray = "back";
 		if (currentPoint == 0)
 			return;
+		currentWay = currentWay ?? new System.Collections.ArrayList();
 		for (int i = currentPoint - 1; i >= 0; i --)
 		{
 			System.Collections.Hashtable currentHash = new System.Collections.Hashtable();
