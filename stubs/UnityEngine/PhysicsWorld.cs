@@ -45,7 +45,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < live.Count; j++)
 				{
 					Collider2D a = live[i], b = live[j];
-					if (a.gameObject == b.gameObject || !Overlap(a, b)) continue;
+					if (a.gameObject == b.gameObject || Body(a) != null && Body(a) == Body(b) || !Overlap(a, b)) continue;
 					bool trigger = a.isTrigger || b.isTrigger, had = contacts.ContainsKey((a, b));
 					now[(a, b)] = (a.gameObject, b.gameObject);
 					if (had && !trigger) continue;
@@ -61,6 +61,14 @@ namespace UnityEngine
 				}
 			contacts = now;
 			foreach (var (go, msg, arg) in calls) Engine.SendMessageTo(go, msg, arg);
+		}
+
+		// The body a collider belongs to: on its object or the nearest parent; colliders of one body never pair.
+		static Rigidbody2D Body(Collider2D c)
+		{
+			for (Transform t = c.transform; t != null; t = t.parent)
+				if (t.GetComponent<Rigidbody2D>() is Rigidbody2D rb) return rb;
+			return null;
 		}
 
 		static bool Overlap(Collider2D a, Collider2D b)
