@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using L = LevelScene;
 using O = Objects1Scene;
+using static Objects1Scene;
 
 public class Objects1ChaserTests : GameTest
 {
@@ -28,10 +29,6 @@ public class Objects1ChaserTests : GameTest
 	static T at<T> (T c_in, float x_in, float y_in) where T : Component {
 		c_in.transform.position = new Vector3 (x_in, y_in, 0f);
 		return c_in;
-	}
-
-	static string anim (Component c_in, string child_in = "graphics") {
-		return c_in.transform.FindChild (child_in).GetComponent<SkeletonAnimation> ().AnimationName;
 	}
 
 	static LevelGhost ghost (Transform level_in, string name_in, float x_in) {

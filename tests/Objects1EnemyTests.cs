@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using L = LevelScene;
 using O = Objects1Scene;
+using static Objects1Scene;
 
 public class Objects1EnemyTests : GameTest
 {
@@ -29,10 +30,6 @@ public class Objects1EnemyTests : GameTest
 		}
 		O.zone (e.transform);
 		return e;
-	}
-
-	static string anim (Component c_in, string child_in = "graphics") {
-		return c_in.transform.FindChild (child_in).GetComponent<SkeletonAnimation> ().AnimationName;
 	}
 
 	// The enemy plays its animation, Bob is gone, the level fails once and asks for its reload once, after the enemy's

@@ -8,10 +8,6 @@ using static Objects3Scene;
 
 public class Objects3BossTests : GameTest
 {
-	static string anim (Component c_in) {
-		return c_in.graphics ().AnimationName;
-	}
-
 	[Fact]
 	public void eagleIsShotDownThrowsItsStoneAndTheLogWormPressesTheButtonTwice () {
 		LevelEagleBoss eagle = null;

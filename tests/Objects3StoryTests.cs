@@ -7,10 +7,6 @@ using static Objects3Scene;
 
 public class Objects3StoryTests : GameTest
 {
-	static string anim (Component c_in) {
-		return c_in.graphics ().AnimationName;
-	}
-
 	[Fact]
 	public void robinHoodRollsOnHisEventAndShootsAtTheTrigger () {
 		LevelRobinHood robin = null;

@@ -11,10 +11,6 @@ using static Objects3Scene;
 // Grinch's last ice and the frog's snow.
 public class ObjectsGap2Tests : GameTest
 {
-	static string anim (Component c_in) {
-		return c_in.graphics ().AnimationName;
-	}
-
 	static Vector3 screenAt (float x_in, float y_in) {
 		var k = Screen.height / (2f * tk2dCamera.Instance.camera.orthographicSize);
 		return new Vector3 (Screen.width / 2f + x_in * k, Screen.height / 2f + y_in * k, 0f);

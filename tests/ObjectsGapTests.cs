@@ -9,10 +9,6 @@ using static Objects3Scene;
 // worm's bomb, the fire's timer, the press's return, the gun's other targets, the way back from fly mode.
 public class ObjectsGapTests : GameTest
 {
-	static string anim (Component c_in) {
-		return c_in.graphics ().AnimationName;
-	}
-
 	// The frog of its prefab, its body following the "circle" wheel through a hinge.
 	static LevelFrog hopper (Transform parent_in, float x_in) {
 		var f = frog (parent_in, x_in);

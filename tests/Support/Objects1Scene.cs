@@ -13,6 +13,11 @@ public static class Objects1Scene
 		return t;
 	}
 
+	// The animation playing on a child skeleton ("graphics" unless named).
+	public static string anim (Component c_in, string child_in = "graphics") {
+		return c_in.transform.FindChild (child_in).GetComponent<SkeletonAnimation> ().AnimationName;
+	}
+
 	// A child at its parent's place (Scenes.add keeps the world position, the origin).
 	public static GameObject child (string name_in, Transform parent_in, params Type[] components_in) {
 		var go = Scenes.add (name_in, parent_in, components_in);
