@@ -134,6 +134,7 @@ namespace UnityEngine
 			Screen.Reset();
 			Application.Reset();
 			PhysicsWorld.Reset();
+			Random.Reset();
 			Exceptions.Clear();
 		}
 

@@ -158,7 +158,9 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random();
+		// Seeded anew by Engine.Reset, so runs repeat.
+		static System.Random rng = new System.Random(0);
 		public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
+		internal static void Reset() => rng = new System.Random(0);
 	}
 }
