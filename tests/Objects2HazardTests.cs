@@ -33,17 +33,8 @@ public class Objects2HazardTests : GameTest
 
 	[Fact]
 	public void electricitySwitchMovesTheCurrentToThePartner () {
-		var pair = new LevelSwitchElectricity[2];
-		Engine.Build (() => {
-			soundObjects ();
-			var parent = Scenes.add ("current").transform;
-			pair[0] = item<LevelSwitchElectricity> ("first", parent, new[] { "switch" }, new[] { "switched", "is_on", "is_off" });
-			pair[1] = item<LevelSwitchElectricity> ("second", parent);
-			foreach (var c in pair) {
-				spine ("graphics", c.transform, "current_ medium_on");
-				zone (c.transform);
-			}
-		});
+		LevelSwitchElectricity[] pair = null;
+		Engine.Build (() => pair = currentPair ("current_ medium_on", new[] { "switch" }, new[] { "switched", "is_on", "is_off" }));
 		frames ();
 		var events = new[] { listen ("switched"), listen ("is_on"), listen ("is_off") };
 		var anims = System.Array.ConvertAll (pair, c => c.GetComponentInChildren<SkeletonAnimation> ());

@@ -170,17 +170,9 @@ public class ObjectsGap2Tests : GameTest
 
 	[Fact]
 	public void currentTurnsOnAndOffOnItsOwnEventsLeavingItsPartner () {
-		var pair = new LevelSwitchElectricity[2];
-		Engine.Build (() => {
-			soundObjects ();
-			var parent = Scenes.add ("current").transform;
-			pair[0] = item<LevelSwitchElectricity> ("first", parent, new[] { "", "", "first_off" }, new[] { "", "", "is_off" });
-			pair[1] = item<LevelSwitchElectricity> ("second", parent, new[] { "", "second_on" }, new[] { "", "is_on" });
-			foreach (var c in pair) {
-				spine ("graphics", c.transform, "current_ low_on");
-				zone (c.transform);
-			}
-		});
+		LevelSwitchElectricity[] pair = null;
+		Engine.Build (() => pair = currentPair ("current_ low_on", new[] { "", "", "first_off" }, new[] { "", "", "is_off" },
+			new[] { "", "second_on" }, new[] { "", "is_on" }));
 		frames ();
 		var on = listen ("is_on");
 		var off = listen ("is_off");

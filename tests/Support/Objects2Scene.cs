@@ -52,4 +52,19 @@ public static class Objects2Scene
 		Scenes.add<tk2dSpriteAnimator> ("graphics", b.transform);
 		return b;
 	}
+
+	// Two electricity switches "first" and "second" under "current", each with its graphics playing animation_in.
+	public static LevelSwitchElectricity[] currentPair (string animation_in, string[] firstOwn_in, string[] firstSend_in, string[] secondOwn_in = null, string[] secondSend_in = null) {
+		soundObjects ();
+		var parent = Scenes.add ("current").transform;
+		var pair = new[] {
+			item<LevelSwitchElectricity> ("first", parent, firstOwn_in, firstSend_in),
+			item<LevelSwitchElectricity> ("second", parent, secondOwn_in, secondSend_in)
+		};
+		foreach (var c in pair) {
+			spine ("graphics", c.transform, animation_in);
+			zone (c.transform);
+		}
+		return pair;
+	}
 }
