@@ -109,6 +109,7 @@ public class LevelDracula:LevelObject
 		trigger.onColliderEnter_evnt -= onTriggerEnter;
 		// Moving 10 units toward the camera on z draws him in front while he disappears.
 		transform.localPosition += new Vector3(0, 0, -10);
+		graphix.state.End -= idle;
 		setState("disappears", false);
 		bob = GameObject.Find("bob");
 

@@ -136,7 +136,10 @@ public class LevelMovablePlatform : LevelObject
         maxBorder = (Vector3)points[2];
     }
 
-	protected void toMove() { toMove(null); }
+	protected void toMove()
+	{
+		toMove(null);
+	}
 
 	/// <summary>
 	/// Toggles direction: from the last point it heads back, otherwise it follows the last

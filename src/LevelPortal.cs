@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Portal base: takes bob in at this end and lets him out at the connected portal. The portal named
-/// "first" links the pair (secondPortal, or a sibling "second"); subclasses hook in through
-/// specialSetup and showBob.
+/// "first" links the pair with its sibling "second"; subclasses hook in through specialSetup and
+/// showBob.
 /// </summary>
 public class LevelPortal : LevelObject
 {
@@ -11,14 +11,12 @@ public class LevelPortal : LevelObject
 	public LevelPortal connectedPortal;
 	protected BobController bob = null;
 
-	public GameObject secondPortal = null;
-
 	public override void configurate ()
 	{
 		base.configurate ();
 
 		if (name == "first") {
-			connectedPortal = (secondPortal != null ? secondPortal.transform : transform.parent.FindChild ("second")).GetComponent<LevelPortal> ();
+			connectedPortal = transform.parent.FindChild ("second").GetComponent<LevelPortal> ();
 			connectedPortal.connectedPortal = this;
 		}
 
@@ -40,8 +38,5 @@ public class LevelPortal : LevelObject
 		bob = bob_in;
 		PlaySound ("Portal_From");
 		bob.transform.position = new Vector3 (transform.position.x, transform.position.y, bob.transform.position.z);
-		if (shadowBob != null) {
-			shadowBob.transform.position = new Vector3 (transform.position.x, transform.position.y, shadowBob.transform.position.z);
-		}
 	}
 }

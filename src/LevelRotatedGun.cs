@@ -9,7 +9,6 @@ public class LevelRotatedGun : LevelObject
 
 	public GameObject fireballPoint;
 	public GameObject fireball;
-	public bool deepdown = false;
 
 	public override void addEventsToNotificationCenter ()
 	{
@@ -27,6 +26,6 @@ public class LevelRotatedGun : LevelObject
 
 	public void fire (Object sender_in = null)
 	{
-		(Instantiate (fireball) as GameObject).GetComponent<LevelGunFireBall> ().go (this, deepdown);
+		(Instantiate (fireball) as GameObject).GetComponent<LevelGunFireBall> ().go (this);
 	}
 }

@@ -23,18 +23,28 @@ public class SettingsManager : MonoBehaviour
     
     // prefs
 
+    private XmlDocument _prefs = null;
+
     /// <summary>
-    /// prefs.xml has one owner: this reads and saves SavesManager's document, so a change made
-    /// through either manager is kept when the other one saves.
+    /// Returns SavesManager's document: prefs.xml has that one owner, so a change made through
+    /// either manager is kept when the other one saves.
     /// </summary>
     public XmlDocument prefs
     {
-        get { return SavesManager.getI.prefs; }
+        get
+        {
+            return SavesManager.getI.prefs;
+        }
     }
 
+    /// <summary>
+    /// Each write deletes the file and then saves the whole document. If the process stops between
+    /// the two steps, no prefs.xml is left on disk.
+    /// </summary>
     public void save()
     {
-        SavesManager.getI.save();
+        File.Delete(Application.persistentDataPath + "/prefs.xml");
+        prefs.Save(Application.persistentDataPath + "/prefs.xml");
     }
 
     private string _resolutionWidth;
@@ -131,5 +141,27 @@ public class SettingsManager : MonoBehaviour
         {
             Screen.SetResolution(Screen.resolutions[Screen.resolutions.Length - 1].width, Screen.resolutions[Screen.resolutions.Length - 1].height, !getI.isWindowed);
         }
+    }
+
+    public void loadSaves()
+    {
+        _prefs = new XmlDocument();
+        // A null XmlResolver keeps external entities and DTDs from being fetched while the file
+        // loads.
+        _prefs.XmlResolver = null;
+
+        if (File.Exists(Application.persistentDataPath + "/prefs.xml"))
+        {
+            _prefs.Load(Application.persistentDataPath + "/prefs.xml");
+        }
+        else
+        {
+            // When no prefs.xml exists yet, the defaults come from the bundled system_preferences
+            // text asset. The save() below then writes them out as the user's file.
+            TextAsset prefsFile = (TextAsset)Resources.Load("system_preferences", typeof(TextAsset));
+            prefs.LoadXml(prefsFile.text);
+        }
+
+        save();
     }
 }

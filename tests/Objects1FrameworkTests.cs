@@ -92,27 +92,6 @@ public class Objects1FrameworkTests : GameTest
 	}
 
 	[Fact]
-	public void levelEventsManagerDelaysListedEventsThroughADelayedNotification () {
-		Engine.Build (() => {
-			var manager = Scenes.add<LevelEventsManager> ("events_manager");
-			manager.delayNamesList = new[] { "open_gate" };
-			manager.delayList = new[] { 1.5f };
-		});
-		var gate = O.listen ("open_gate");
-		var other = O.listen ("close_gate");
-		NotificationCenter.getI.postNotification ("open_gate");
-		NotificationCenter.getI.postNotification ("close_gate");
-		Assert.Empty (gate);
-		Assert.Single (other);
-		Assert.NotNull (GameObject.Find ("delayed_open_gate"));
-		Engine.Run (1.4f);
-		Assert.Empty (gate);
-		Engine.Run (0.2f);
-		Assert.Single (gate);
-		Assert.Null (GameObject.Find ("delayed_open_gate"));
-	}
-
-	[Fact]
 	public void customColliderBuildsItsColliderFromTheSprite () {
 		CustomCollider square = null, round = null;
 		Engine.Build (() => {

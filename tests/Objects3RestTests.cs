@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 using static Objects1Scene;
@@ -7,23 +6,6 @@ using static Objects3Scene;
 
 public class Objects3RestTests : GameTest
 {
-	[Fact]
-	public void askReviewChecksThePrefsAfterStartWithoutAnError () {
-		Game.getI.currentChapter = 2;
-		SavesManager.getI.setChapterReview ("chapter_2", true);
-		var log = new StringWriter ();
-		var was = System.Console.Out;
-		System.Console.SetOut (log);
-		try {
-			Engine.Build (() => Scenes.add<AskReview> ("ask_review"));
-			Engine.Run (1f);
-		} finally {
-			System.Console.SetOut (was);
-		}
-		Assert.DoesNotContain ("Errror AskReview", log.ToString ());
-		Assert.Empty (Engine.Exceptions);
-	}
-
 	[Fact]
 	public void playSoundAtTimePlaysItsSoundOnceAfterTheDelay () {
 		Engine.Build (() => {

@@ -431,7 +431,6 @@ public class Objects3StoryTests : GameTest
 		Assert.Equal (new Vector2 (-5f, 3f), bob.rigidbody2D.velocity);
 		bob.rigidbody2D.velocity = Vector2.zero;
 		moveTo (bob, -10f, 0f);
-		Engine.Run (1.1f);
 		moveTo (garlic, 0f, 0f);
 		Assert.Equal ("disappears", anim (dracula));
 		Assert.Equal (-10f, dracula.transform.localPosition.z);
