@@ -96,13 +96,7 @@ public class Objects2HazardTests : GameTest
 	[Fact]
 	public void bridgeJoltsUnderBobAndBreaksWhenHeLeaves () {
 		LevelBreakingBridge bridge = null;
-		Engine.Build (() => {
-			bridge = item<LevelBreakingBridge> ("bridge");
-			bridge.gameObject.AddComponent<ColliderExtension> ();
-			bridge.gameObject.AddComponent<BoxCollider2D> ().isTrigger = true;
-			spine ("graphics", bridge.transform);
-			Scenes.add ("plank", Scenes.add ("colliders", bridge.transform).transform, typeof(BoxCollider2D));
-		});
+		Engine.Build (() => bridge = Objects2Scene.bridge ());
 		var bob = sensor (new Vector3 (5f, 0f, 0f));
 		frames ();
 		var graphics = bridge.GetComponentInChildren<SkeletonAnimation> ();

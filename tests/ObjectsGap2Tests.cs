@@ -63,12 +63,8 @@ public class ObjectsGap2Tests : GameTest
 	public void bridgeBreaksOnItsTimerUnderBobWhoStaysOnIt () {
 		LevelBreakingBridge bridge = null;
 		Engine.Build (() => {
-			bridge = item<LevelBreakingBridge> ("bridge");
+			bridge = Objects2Scene.bridge ();
 			bridge.waitingTime = 1f;
-			bridge.gameObject.AddComponent<ColliderExtension> ();
-			bridge.gameObject.AddComponent<BoxCollider2D> ().isTrigger = true;
-			spine ("graphics", bridge.transform);
-			Scenes.add ("plank", Scenes.add ("colliders", bridge.transform).transform, typeof(BoxCollider2D));
 		});
 		var bob = sensor (new Vector3 (5f, 0f, 0f));
 		frames ();

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using static Objects1Scene;
 
-// Builders for the level objects of issue 12 (on top of Objects1Scene): the sound objects, Bob's sensor, tiled doors
-// and physics buttons as their prefabs hold them.
+// Builders for the level objects of issue 12 (on top of Objects1Scene): the sound objects, Bob's sensor, tiled doors,
+// physics buttons and breaking bridges as their prefabs hold them.
 public static class Objects2Scene
 {
 	// The persistent sound objects SoundsManager looks up by name.
@@ -50,6 +50,16 @@ public static class Objects2Scene
 		b.isReturnButton = return_in;
 		zone (b.transform);
 		Scenes.add<tk2dSpriteAnimator> ("graphics", b.transform);
+		return b;
+	}
+
+	// A breaking bridge with its trigger box, "graphics" and one plank under "colliders".
+	public static LevelBreakingBridge bridge () {
+		var b = item<LevelBreakingBridge> ("bridge");
+		b.gameObject.AddComponent<ColliderExtension> ();
+		b.gameObject.AddComponent<BoxCollider2D> ().isTrigger = true;
+		spine ("graphics", b.transform);
+		Scenes.add ("plank", Scenes.add ("colliders", b.transform).transform, typeof(BoxCollider2D));
 		return b;
 	}
 
