@@ -629,9 +629,8 @@ public class BobController : LevelObject {
 		if (!isInBubble) {
 			changeIsBlocked(true);
 			stopModificator = 0;
-			// Facing is taken from forceMode. Only exactly 1 shows flipped, so a running +2 is
-			// drawn unflipped.
-			bob.skeleton.FlipX = forceMode == 1 ? true : false;
+			// Facing is taken from forceMode: 1 and a running 2 show flipped.
+			bob.skeleton.FlipX = forceMode > 0 ? true : false;
 			collider2D.rigidbody2D.velocity = new Vector2();
 			
 			isInBubble = true;

@@ -202,8 +202,8 @@ public class GameMusicController_new : MonoBehaviour
 	}
 	
 	void OnDestroy() {
-        // Only "will_change_scene" is removed here; "PlayLevelMusic" stays registered.
         NotificationCenter.getI.removeCallback("will_change_scene", changeScene);
+        NotificationCenter.getI.removeCallback("PlayLevelMusic", PlayLevelMusic);
     }
 	
 }

@@ -97,7 +97,7 @@ public class LevelBobShadow : LevelObject {
 			return;
 		}
 		// A reverse that arrives mid-turn is dropped so the turn handlers are not attached twice.
-		if(bob.AnimationName == "turn") {
+		if(bob.AnimationName == "turn" || bob.AnimationName == "turn_in_sink" || bob.AnimationName == "rightabout" || bob.AnimationName == "rightabout_in_sink") {
 			return;
 		}
 		isFlipped = !isFlipped;

@@ -439,7 +439,7 @@ public class SavesManager
 	{
 
 		for (int i = 2; i <= 4; i++) {
-			XmlNode okreview = prefs.SelectSingleNode ("//prefs/" + i);
+			XmlNode okreview = prefs.SelectSingleNode ("//prefs/chapter_" + i);
 			okreview.InnerText = "False";
 		}
 		save();

@@ -90,10 +90,6 @@ public class UI_ChooseRooms : MonoBehaviour {
 
     private void updateInfoClickedRooms()
     {
-        // Start already subscribed this handler, so the main menu action runs twice per release.
-        // Each run also adds restartLayerShowed again.
-        toMainMenuButton.OnUp += toMainMenuButtonClicked;
-
         for (int i = 0; i < rooms.Length; i++)
         {
             Transform room = rooms[i];

@@ -29,9 +29,8 @@ public class UI_ChooseRooms_Pointer : MonoBehaviour {
 
             newPoint.transform.parent = this.transform;
 
-            // Centres the dots on the pointer. With 3 dots at 0.6 spacing, x is -0.9, -0.3 and
-            // 0.3, so the row sits slightly left of centre.
-            newPoint.transform.localPosition = new Vector3(-interval * numOfPoints / 2 + interval * i, 0.36f, -1);
+            // Centres the dots on the pointer. With 3 dots at 0.6 spacing, x is -0.6, 0 and 0.6.
+            newPoint.transform.localPosition = new Vector3(-interval * (numOfPoints - 1) / 2 + interval * i, 0.36f, -1);
 
             newPoint.GetComponent<UI_ShopPointer>().room_num = i;
 

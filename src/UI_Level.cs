@@ -167,6 +167,7 @@ public class UI_Level : MonoBehaviour
 	void onPuzzleClosed(UI_Puzzle puzzle_in)
 	{
 		puzzle_in.onClose_evnt -= onPuzzleClosed;
+		navigateType = "restart";
 
 		if(onPuzzleClosed_evnt != null)
 		{

@@ -68,6 +68,7 @@ public class UI_LockedMessage : MonoBehaviour
 
 	void hide ()
 	{
+		okBtn.OnUp -= hide;
 		this.GetComponent<Animator> ().SetTrigger ("hide");
 		UI_Overlay.remove ();
 

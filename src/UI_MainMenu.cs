@@ -349,7 +349,7 @@ public class UI_MainMenu : MonoBehaviour
 
     void restartLayerShowedForCredits(RestartLayer layer_in)
     {
-        restartLayer.onShowed_evnt -= restartLayerShowed;
+        restartLayer.onShowed_evnt -= restartLayerShowedForCredits;
         Application.LoadLevel("Credits");
     }
 

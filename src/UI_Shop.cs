@@ -34,15 +34,18 @@ public class UI_Shop : MonoBehaviour
 
 	private bool isNeedAnimation = true;
 
+	// A shop closed without animation is inactive, where GameObject.Find cannot see it.
+	private static UI_Shop hiddenShop;
+
 	//---- PUBLIC ------//
 	public event Action<UI_Shop> toClose_evnt;
 
 	public static UI_Shop add(bool withAnimation = true, bool isTutorialMode_in = false, Transform toContainer = null, string newSkinName = "", string teaser_name_in = "")
 	{
 		UI_Shop layer;
-		// Reuses an existing shop found by the name "Shop", so the rename below is what makes a
-		// second call reuse the instance instead of spawning another.
-		if(GameObject.Find("Shop") == null){
+		// Reuses an existing shop found by the name "Shop" (or the hidden one), so the rename below
+		// is what makes a second call reuse the instance instead of spawning another.
+		if(GameObject.Find("Shop") == null && hiddenShop == null){
 
 			//GameObject
 			GameObject link = Resources.Load ("prefabs/UI/Shop") as GameObject;
@@ -57,7 +60,7 @@ public class UI_Shop : MonoBehaviour
 				}
 				//if toContainer
 				if(toContainer != null){
-					PostGo.transform.parent = toContainer;
+					c.transform.parent = toContainer;
 				}
 				// Z is 70 in front of the camera's Z so the shop draws over the scene behind it.
 				var pos = Application.loadedLevelName.Contains("Level") ? new Vector3 (4.8f, 3.2f, tk2dCamera.Instance.transform.position.z+70) : new Vector3 (0, 0, tk2dCamera.Instance.transform.position.z+70);
@@ -70,7 +73,7 @@ public class UI_Shop : MonoBehaviour
 
 			layer = PostGo.GetComponent<UI_Shop> ();
 		}else{
-			layer = (GameObject.Find ("Shop")).GetComponent<UI_Shop> ();
+			layer = hiddenShop != null ? hiddenShop : (GameObject.Find ("Shop")).GetComponent<UI_Shop> ();
 			layer.isEnabled = true;
 		}
 		layer.isNeedAnimation = withAnimation;
@@ -124,6 +127,7 @@ public class UI_Shop : MonoBehaviour
 	public void show(string onSkinName = "")
 	{
 		if(!isEnabled) return;
+		CancelInvoke ("clearSkinsContainer");
 		SoundsManager.getI ().callAction ("wardrobe_enter");
 		if (isNeedAnimation)
 			GetComponent<Animator> ().SetTrigger ("show");
@@ -161,7 +165,10 @@ public class UI_Shop : MonoBehaviour
 		if (isNeedAnimation)
 			GetComponent<Animator> ().SetTrigger ("hide");
 		else
+		{
 			gameObject.SetActive (false);
+			hiddenShop = this;
+		}
 
 		if (toClose_evnt != null)
 			toClose_evnt (this);

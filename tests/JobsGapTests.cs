@@ -48,8 +48,11 @@ public class JobsGapTests : GameTest
 		SavesManager.getI.setCurrentSkin ("easy");
 		var r = MenuScene.load<UI_ChooseRooms> ("choose_rooms");
 		Assert.Equal ("parts/bob/skin/head/head_easy_1", ShopScene.head (r.bob));
+		var showed = 0;
+		Object.FindObjectOfType<RestartLayer> ().onShowed_evnt += l => showed++;
 		r.toMainMenuButton.SimulateClick ();
 		runUntil (() => at ("main_menu"));
+		Assert.Equal (1, showed);
 		Assert.Empty (Engine.Exceptions);
 	}
 

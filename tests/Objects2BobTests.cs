@@ -119,11 +119,14 @@ public class Objects2BobTests : GameTest
 			c.FindChild ("anti_bubbles").position = new Vector3 (0f, 3f, 0f);
 			return zoned<LevelBubblePlatform> (c, "bubble");
 		});
+		click (fastButton);
+		Assert.Equal (2, bob.forceMode);
 		moveBob (4.5f);
 		Assert.True (bob.rigidbody2D.isKinematic);
 		runUntil (() => bob.isInBubble, 1f);
 		Assert.Equal (5f, bob.transform.position.x);
 		Assert.Equal ("in_bubble_start", bob.bob.AnimationName);
+		Assert.True (bob.bob.skeleton.FlipX);
 		bob.transform.position = new Vector3 (0f, 3f, 0f);
 		Engine.Frame (0.02f);
 		Assert.False (bob.isInBubble);

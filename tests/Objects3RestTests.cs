@@ -123,9 +123,13 @@ public class Objects3RestTests : GameTest
 		Assert.Equal (2, dots.childCount);
 		var dot = dots.GetChild (1);
 		Assert.Equal ("tochka_on", dot.GetComponent<tk2dSprite> ().CurrentSprite.name);
-		Assert.Equal (new Vector3 (-0.2f, 0.36f, -1f), dot.localPosition);
+		Assert.Equal (new Vector3 (0f, 0.36f, -1f), dot.localPosition);
 		Assert.Equal (0, dot.GetComponent<UI_ShopPointer> ().room_num);
 		Assert.False (shop.pointer.point.activeSelf);
+		shop.closeButton.SimulateClick ();
+		Assert.False (shop.gameObject.activeSelf);
+		Assert.Same (shop, UI_Shop.add (false));
+		Assert.True (shop.gameObject.activeSelf);
 		Assert.Empty (Engine.Exceptions);
 	}
 

@@ -134,6 +134,9 @@ public class ServicesProgressTests : GameTest
 		settings.resolutionWidth = "1000";
 		settings.resetResolution ();
 		Assert.Equal ((1920, 1080), (Screen.width, Screen.height));
+		saves.setChapterReview ("chapter_3", true);
+		saves.setFalseAllChapterReview ();
+		Assert.False (saves.getChapterReview ("chapter_3"));
 		var nextSaves = new SavesManager ();
 		var nextSettings = new SettingsManager ();
 		Assert.Equal (("de", true, false, false), (nextSaves.getCurrentLang (), nextSaves.getLangIsChoosedByUser (), nextSaves.getMusic (), nextSaves.getSounds ()));

@@ -57,4 +57,20 @@ public class ShopPuzzleTests : GameTest
 		Assert.True (closed);
 		Assert.Empty (Engine.Exceptions);
 	}
+
+	[Fact]
+	public void puzzleOpenedOverALevelClosesBackToItsRestart () {
+		LevelScene.load (1, 2);
+		frames ();
+		Object.FindObjectOfType<UI_Level> ().toPuzzle ();
+		runUntil (() => Object.FindObjectOfType<UI_Puzzle> () != null, 2f);
+		frames ();
+		Object.FindObjectOfType<UI_Puzzle> ().transform.Find ("back_btn").GetComponent<tk2dUIItem> ().SimulateClick ();
+		runUntil (() => Object.FindObjectOfType<UI_Puzzle> () == null, 2f);
+		LevelScene.click (LevelScene.restartButton);
+		LevelScene.started (LevelScene.path (1, 2));
+		Assert.True (GlobalScenesManager.instance.isReloaded);
+		Assert.Null (Object.FindObjectOfType<UI_Puzzle> ());
+		Assert.Empty (Engine.Exceptions);
+	}
 }

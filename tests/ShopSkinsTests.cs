@@ -187,7 +187,7 @@ public class ShopSkinsTests : GameTest
 		runUntil (() => panel.shopButton.gameObject.activeSelf);
 		panel.shopButton.SimulateClick ();
 		frames ();
-		Assert.Same (panel.transform.Find ("shop_container"), shop ().transform.parent);
+		Assert.Same (panel.transform.Find ("shop_container"), shop ().transform.parent.parent);
 		Assert.Equal (new[] { "default", "easy", "bomg", "hero" }, cells ().Take (4));
 		click ("hero");
 		shop ().closeButton.SimulateClick ();
