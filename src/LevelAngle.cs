@@ -78,9 +78,9 @@ public class LevelAngle : LevelObject
     {
         while(isRotating)
         {
-            transform.Rotate(new Vector3(0f, 0f, Time.deltaTime * (speed * 100)));
+            transform.Rotate(new Vector3(0f, 0f, (rotateToLeft ? -1 : 1) * Time.deltaTime * (speed * 100)));
 			// Within 4 degrees counts as arrived; at speed 2 a frame turns about 200 degrees per
-			// second.
+			// second, backwards for a left turn.
 			if(Mathf.Abs(transform.localEulerAngles.z - rotation.z) < 4)
 			{
 				isRotating = false;

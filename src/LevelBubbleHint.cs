@@ -57,7 +57,8 @@ public class LevelBubbleHint : LevelObject
 
 
 	/// <summary>
-	/// Events 1 and 2 both hide; event 0 detaches itself in animate so the fade-in runs only once.
+	/// Events 1 and 2 both hide; event 0 detaches itself in animate and the hide events in hide, so
+	/// the fade-in and the fade-out each run only once.
 	/// </summary>
 	public override void addEventsToNotificationCenter() {
 		base.addEventsToNotificationCenter();
@@ -88,7 +89,8 @@ public class LevelBubbleHint : LevelObject
 	
 	public void forcedAnimate()
 	{
-		configurate ();
+		// A hint the level has configured already is not shifted a second time.
+		if(graphics == null) configurate ();
 		isShowed = true;
 		StartCoroutine("fadeInAnim");
 		StartCoroutine("fadeInTextAnim");
@@ -130,6 +132,8 @@ public class LevelBubbleHint : LevelObject
 	}
 	
 	private void hide(object sender) {
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[1], hide);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[2], hide);
 		StopCoroutine("fadeInAnim");
 		StopCoroutine("fadeInTextAnim");
 		StartCoroutine("fadeOutAnim");

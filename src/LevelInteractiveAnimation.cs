@@ -48,7 +48,6 @@ public class LevelInteractiveAnimation : LevelObject {
 		if(isClickable){
 			checkSkinsIsEmpty();			
 			setState("static_1", true, true);			
-			graphix.state.Event += onAnimationEvent;			
 			checkIsContainClicks();
 		}
 
@@ -62,9 +61,8 @@ public class LevelInteractiveAnimation : LevelObject {
 			touchZone.OnDown += onMouseDown;			
 		}else if(isRandomOnStart){
 			graphix.timeScale = 0;
-			System.Random random = new System.Random();
 			// Random start delay of 0 to 0.99 seconds desynchronizes identical props.
-			Invoke("play", random.Next(0, 100) * 0.01f);
+			Invoke("play", Random.Range(0, 100) * 0.01f);
 		}
 
 		if(levelItem.sendEventsEnable[EVENT_ON_ANIMATION_END]){
@@ -162,6 +160,7 @@ public class LevelInteractiveAnimation : LevelObject {
 			return;
 		}
 		numOfClicks++;					
+		touchZone.OnDown -= onMouseDown;
 		setState(nextClickAnim, false);
 		checkIsContainClicks();
 		// Picks one of four press sounds, since Random.Range with ints excludes the upper bound 5.

@@ -54,8 +54,8 @@ public class Objects1HintTests : GameTest
 		Assert.Empty (Engine.Exceptions);
 	}
 
-	[Fact]
-	public void levelBubbleHintSlidesInItsLocalizedTextAndOutAgain () {
+	// A bubble at (1, 2) that comes from 0.5 above in 1 s and goes 1 up in 0.5 s.
+	static LevelBubbleHint bubbleHint () {
 		LevelBubbleHint bubble = null;
 		Engine.Build (() => {
 			bubble = O.item<LevelBubbleHint> ("bubble", null, new[] { "show_bubble", "hide_bubble", "hide_bubble_again" });
@@ -69,6 +69,12 @@ public class Objects1HintTests : GameTest
 			O.child ("hint_text", bubble.transform, typeof(tk2dTextMesh));
 		});
 		frames ();
+		return bubble;
+	}
+
+	[Fact]
+	public void levelBubbleHintSlidesInItsLocalizedTextAndOutAgain () {
+		var bubble = bubbleHint ();
 		var text = bubble.transform.FindChild ("hint_text").GetComponent<tk2dTextMesh> ();
 		var sprite = bubble.transform.FindChild ("graphics").GetComponent<tk2dSprite> ();
 		Assert.Equal ("Cloud", text.text);
@@ -87,6 +93,15 @@ public class Objects1HintTests : GameTest
 		Engine.Run (0.25f);
 		Assert.InRange (bubble.transform.position.y, 2.45f, 2.55f);
 		runUntil (() => bubble == null, 0.4f);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void aConfiguredBubbleHintForcedIntoViewSlidesToItsPlaceOnce () {
+		var bubble = bubbleHint ();
+		bubble.forcedAnimate ();
+		Engine.Run (1.1f);
+		Assert.True (bubble.transform.position == new Vector3 (1f, 2f, 0f));
 		Assert.Empty (Engine.Exceptions);
 	}
 

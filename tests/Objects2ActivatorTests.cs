@@ -113,6 +113,21 @@ public class Objects2ActivatorTests : GameTest
 	}
 
 	[Fact]
+	public void interactiveAnimationPostsTheStarOfItsStillAnimationOnce () {
+		LevelInteractiveAnimation obj = null;
+		Engine.Build (() => {
+			obj = item<LevelInteractiveAnimation> ("squirrel", null, null, new[] { "star" });
+			spine ("graphics", obj.transform).anim ("static_1", 1f, "show_star", 0.5f);
+			touchZone (obj.transform);
+		});
+		frames ();
+		var star = listen ("star");
+		Engine.Run (0.6f);
+		Assert.Single (star);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void snailSquirrelPlaysTheSoundsOfItsSpineEvents () {
 		var obj = clickable<LevelSnailSquirell> ("snd1", 0.2f, "snd2", 0.4f);
 		obj.transform.FindChild ("touch_zone").GetComponent<tk2dUIItem> ().SimulateClick ();

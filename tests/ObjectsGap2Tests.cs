@@ -156,10 +156,10 @@ public class ObjectsGap2Tests : GameTest
 		});
 		frames ();
 		post ("turn");
-		Engine.Run (1.6f);
+		Engine.Run (0.6f);
 		Assert.Equal (270f, angle.transform.localEulerAngles.z, 2);
 		post ("turn");
-		Engine.Run (1.6f);
+		Engine.Run (0.6f);
 		Assert.Equal (180f, angle.transform.localEulerAngles.z, 2);
 		Assert.Empty (Engine.Exceptions);
 	}

@@ -305,6 +305,7 @@ public class ObjectsGapTests : GameTest
 		Engine.Run (1.05f);
 		zone.SimulateClick ();
 		Assert.Equal ("click_2", anim (obj));
+		Assert.Equal (2, sounds.FindAll (s => s.EndsWith ("_Press")).Count);
 		Engine.Run (0.6f);
 		Assert.Single (star);
 		Assert.False (zone.gameObject.activeSelf);
