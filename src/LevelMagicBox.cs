@@ -201,9 +201,9 @@ public class LevelMagicBox : LevelObject
 
 	private void onTriggerEnter (Collider2D collider_in)
 	{
-		// Only bob's sensor collider opens the door; the handler unsubscribes so the sequence runs
-		// once.
-		if (collider_in.name == "sensor" && collider_in.transform.parent.name == "bob") {
+		// Only bob's sensor collider opens the door, once the key is out; the handler unsubscribes
+		// so the sequence runs once.
+		if (key.activeSelf && collider_in.name == "sensor" && collider_in.transform.parent.name == "bob") {
 			stoneTrigger.onColliderEnter_evnt -= onTriggerEnter;
 			SkeletonAnimation graph = key.transform.FindChild("graphics").GetComponent<SkeletonAnimation>();
 			graph.AnimationName = "open";

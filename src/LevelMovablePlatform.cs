@@ -211,7 +211,10 @@ public class LevelMovablePlatform : LevelObject
 		ray = "front";
 		if (currentPoint >= (points.Count - 1))
 			return;
-		currentWay = currentWay ?? new System.Collections.ArrayList();
+		// A running move is replaced by the new way rather than run twice.
+		if (currentWay != null)
+			StopCoroutine("movePlatform");
+		currentWay = new System.Collections.ArrayList();
 		for (int i = currentPoint + 1; i < points.Count; i ++)
 		{
 			System.Collections.Hashtable currentHash = new System.Collections.Hashtable();
@@ -228,7 +231,10 @@ public class LevelMovablePlatform : LevelObject
 		ray = "back";
 		if (currentPoint == 0)
 			return;
-		currentWay = currentWay ?? new System.Collections.ArrayList();
+		// A running move is replaced by the new way rather than run twice.
+		if (currentWay != null)
+			StopCoroutine("movePlatform");
+		currentWay = new System.Collections.ArrayList();
 		for (int i = currentPoint - 1; i >= 0; i --)
 		{
 			System.Collections.Hashtable currentHash = new System.Collections.Hashtable();
@@ -302,9 +308,9 @@ public class LevelMovablePlatform : LevelObject
 			transform.FindChild("colliders").rigidbody2D.velocity = platformSpeed;
 
 			yield return Time.deltaTime;
-			// Snaps once within 0.05 of the target, so a frame that jumps past the target without
-			// landing in that range keeps moving.
-			if (Vector3.Distance(transform.position, (Vector3)nextPoint["point"]) <= 0.05f)
+			// Snaps once within 0.05 of the target, or within the last frame's step, so a fast
+			// platform does not jump back and forth past it.
+			if (Vector3.Distance(transform.position, (Vector3)nextPoint["point"]) <= Mathf.Max(0.05f, platformSpeed.magnitude * Time.deltaTime))
 			{
 				slowMotion = 10;
 				checkCollidersOnPlatform();
@@ -446,14 +452,15 @@ public class LevelMovablePlatform : LevelObject
 
                 // Colliders whose grandparent is named "bob" move only through the active "idle"
                 // collider; every other rider must have a LevelItem on its grandparent. Riders are
-                // carried only along x, even for vertical platforms.
+                // carried along the platform's own axis.
+                Vector3 step = isVerticalMoving ? new Vector3(0, speed * movingFactor_in / 100) : new Vector3(speed * movingFactor_in / 100, 0);
                 if (newCollider.transform.parent.parent.name == "bob")
 				{ 
 					if (newCollider.name == "idle" && newCollider.gameObject.activeInHierarchy)
-						newCollider.transform.parent.parent.position += new Vector3(speed * movingFactor_in / 100, 0);
+						newCollider.transform.parent.parent.position += step;
 				}
 				else
-					newCollider.transform.parent.parent.GetComponent<LevelItem>().rigidbodyObject.transform.position += new Vector3(speed * movingFactor_in / 100, 0);
+					newCollider.transform.parent.parent.GetComponent<LevelItem>().rigidbodyObject.transform.position += step;
 			}
 		}
 	}

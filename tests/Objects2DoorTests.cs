@@ -178,6 +178,9 @@ public class Objects2DoorTests : GameTest
 		frames ();
 		var disabled = listen ("disable_button");
 		Assert.True (box.Frog.activeSelf);
+		var bob = sensor (new Vector3 (10f, 0f, 0f)).transform.parent;
+		frames ();
+		bob.position = new Vector3 (-10f, 0f, 0f);
 		for (var i = 0; i < 3; i++) {
 			post ("box");
 			Assert.Equal ("drops", graphics.AnimationName);
@@ -188,7 +191,7 @@ public class Objects2DoorTests : GameTest
 		Assert.Single (disabled);
 		Assert.Equal ("close", GameObject.Find ("doors_for_button").GetComponentInChildren<SkeletonAnimation> ().AnimationName);
 		var keyAnim = box.key.GetComponentInChildren<SkeletonAnimation> ();
-		sensor (new Vector3 (10f, 0f, 0f));
+		bob.position = new Vector3 (10f, 0f, 0f);
 		frames ();
 		Assert.Equal ("open", keyAnim.AnimationName);
 		runUntil (() => keyAnim.AnimationName == "rises_key", 2f);

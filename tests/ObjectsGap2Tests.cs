@@ -147,6 +147,33 @@ public class ObjectsGap2Tests : GameTest
 	}
 
 	[Fact]
+	public void verticalPlatformOnAWheelCarriesItsRiderUpAndDown () {
+		LevelMovablePlatform p = null;
+		LevelRotatatedUI w = null;
+		Transform rider = null;
+		Engine.Build (() => {
+			p = Objects2bScene.platform<LevelMovablePlatform> ("lift", null, null, 0f, 0f, 0f);
+			var path = p.transform.parent.FindChild ("path");
+			for (var i = 0; i < 3; i++) {
+				path.GetChild (i).position = new Vector3 (0f, 3f - i, 0f);
+			}
+			p.useRotationTool = p.isVerticalMoving = p.isDetectObjects = true;
+			p.gameObject.AddComponent<BoxCollider2D> ().isTrigger = true;
+			p.transform.position = new Vector3 (0f, 2f, 0f);
+			w = wheel (p.transform.parent, "rotation_item(Clone)");
+			rider = Scenes.add ("bob").transform;
+			Scenes.add<BoxCollider2D> ("idle", Scenes.add ("physics", rider).transform);
+			rider.position = new Vector3 (0f, 2f, 0f);
+		});
+		frames ();
+		drag (w, 1f, 1f, -1f, 1f);
+		frames ();
+		Assert.NotEqual (2f, p.transform.position.y);
+		Assert.Equal ((0f, p.transform.position.y), (rider.position.x, rider.position.y));
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void leftTurningAngleGoesTo270ThenBackTo180 () {
 		LevelAngle angle = null;
 		Engine.Build (() => {

@@ -203,11 +203,16 @@ public class ObjectsGapTests : GameTest
 		frames ();
 		var ends = listen ("ends");
 		post ("front_all");
+		frames (10);
+		post ("front_all");
 		runUntil (() => ends.Count == 1, 3f);
 		Assert.Equal (6f, p.transform.position.x);
+		Engine.Run (1f);
+		Assert.Single (ends);
 		post ("back_one");
 		runUntil (() => ends.Count == 2, 2f);
 		Assert.Equal (4f, p.transform.position.x);
+		p.speed = 20f;
 		post ("back_all");
 		runUntil (() => ends.Count == 3, 3f);
 		Assert.Equal (0f, p.transform.position.x);

@@ -11,6 +11,7 @@ namespace UnityEngine
 		public static Vector2 up => new Vector2(0f, 1f);
 		public static Vector2 right => new Vector2(1f, 0f);
 		public void Set(float x, float y) { this.x = x; this.y = y; }
+		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public static float Distance(Vector2 a, Vector2 b) => (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -152,6 +153,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static float Abs(float f) => Math.Abs(f);
+		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 	}
