@@ -93,6 +93,8 @@ public class LevelRotatatedUI : LevelObject
 
 		//Вычисляем градусы, на которые необходимо повернуть объект
 		float angDelta = pointAngle - rotAngle - (rotationCompensation);
+		// Brought into -180..180, so the rules below see the real direction of the step.
+		angDelta = (angDelta % 360f + 540f) % 360f - 180f;
 
 		if(angDelta > 0 && rotationRules == -1)
 		{
@@ -117,7 +119,7 @@ public class LevelRotatatedUI : LevelObject
 		} 
 		if(transform.eulerAngles.z > 330f)
 		{
-		    if(transform.eulerAngles.z < 359f && lastAngle < 30f)
+		    if(lastAngle < 30f)
 			{
 		        rotatingCounter--;
 		    }

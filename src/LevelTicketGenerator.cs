@@ -60,9 +60,9 @@ public class LevelTicketGenerator : LevelObject {
 
             isReady = false;
 
-            // With timeScale 0 the appearance animation holds on its first frame until the next
-            // generateTicket sets it back to 1.
-            setState("appearance", false);
+            // Restarted even when it is the clip already set, and held on its first frame by
+            // timeScale 0 until the next generateTicket sets it back to 1.
+            setState("appearance", false, true);
             graphix.timeScale = 0;
         }
     }

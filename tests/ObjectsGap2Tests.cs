@@ -120,6 +120,21 @@ public class ObjectsGap2Tests : GameTest
 		drag (w, 1f, -1f, -1f, 1f);
 		Assert.Equal (0.25f, w.value, 3);
 		Assert.NotEmpty (turned);
+		drag (w, -1f, -1f, 1f, -1f);
+		Assert.Equal (0.75f, w.value, 3);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
+	public void wheelTurnedBackPastZeroCountsTheTurnBack () {
+		LevelRotatatedUI w = null;
+		Engine.Build (() => {
+			soundObjects ();
+			w = wheel (null, "rotation_item");
+		});
+		frames ();
+		drag (w, 1f, 1f, 1f, 0.9827f);
+		Assert.InRange (w.value, -0.01f, 0f);
 		Assert.Empty (Engine.Exceptions);
 	}
 
