@@ -354,6 +354,10 @@ public class Objects3StoryTests : GameTest
 		Assert.Equal ("sitting_on_the_ground", anim (frog));
 		Engine.Run (0.9f);
 		Assert.Contains ("Spear_Impact", sounds);
+		L.moveBob (1f);
+		L.moveBob (-3f);
+		Engine.Run (0.9f);
+		Assert.Single (sounds.FindAll (s => s == "Spear_Impact"));
 		L.moveBob (L.exit.transform.position.x + 0.8f);
 		runUntil (() => anim (frog) == "transition_to_cry", 3f);
 		Assert.True (frog.rigidbody2D.isKinematic);
