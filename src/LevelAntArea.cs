@@ -31,7 +31,7 @@ public class LevelAntArea : LevelObject
 		
 		// The touch box copies the 2D collider's size and position; the 2D collider is then
 		// disabled so only the touch box remains.
-		touchCollider.size = new Vector3(collider.size.x, collider.size.y, touchCollider.size.y);
+		touchCollider.size = new Vector3(collider.size.x, collider.size.y, touchCollider.size.z);
 		Debug.Log(colliderExtension.transform.position.x);
 		touchCollider.center = new Vector3(colliderExtension.transform.localPosition.x, colliderExtension.transform.localPosition.y, touchCollider.center.z);
 		collider.enabled = false;

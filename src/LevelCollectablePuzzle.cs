@@ -113,7 +113,8 @@ public class LevelCollectablePuzzle : LevelObject
 				break;
 		}
 
-		NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_PUZZLE_IS_COMES_TO_UI], this);
+		if (levelItem.sendEventsEnable[EVENT_PUZZLE_IS_COMES_TO_UI])
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_PUZZLE_IS_COMES_TO_UI], this);
 		anims.loop = false;
 		anims.AnimationName = "fade_in_place";
 		anims.state.Complete += destroyPuzzle;

@@ -128,7 +128,8 @@ public class LevelCollectableStar : LevelObject
 				break;
 		}
 
-		NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_STAR_IS_COMES_TO_UI], this);
+		if (levelItem.sendEventsEnable[EVENT_STAR_IS_COMES_TO_UI])
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_STAR_IS_COMES_TO_UI], this);
 		anims.loop = false;
 		anims.AnimationName = "fade_in_place";
 		anims.state.Complete += destroyStar;

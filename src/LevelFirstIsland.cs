@@ -40,9 +40,10 @@ public class LevelFirstIsland : LevelObject
 			LevelPhysicsButton button = GameObject.Find ("Button Door Next To Exit").GetComponent<LevelPhysicsButton>();
 
 			// Entering before the button is pressed does nothing, and the handler stays
-			// subscribed, so each later entry rechecks.
+			// subscribed, so each later entry rechecks; the arrows fire once.
 			if (button.pressed () == true) 
 			{
+				trigger.onColliderEnter_evnt -= onEnterTrigger;
 				frog.AfterSleepToGo ();
 				Debug.Log (arrows);
 				arrows.AnimationName = "fly";

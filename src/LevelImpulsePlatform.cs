@@ -92,7 +92,7 @@ public class LevelImpulsePlatform : LevelObject {
 				for(int i = 0; i < objectOnPlatform.transform.FindChild("physics_states").childCount; i++){
 					Transform ch = objectOnPlatform.transform.FindChild("physics_states").GetChild(i);
 					if(ch.gameObject.activeInHierarchy){
-						ch.rigidbody2D.velocity.Set(0, 0);
+						ch.rigidbody2D.velocity = Vector2.zero;
 						ch.rigidbody2D.isKinematic = true;
 						ch.rigidbody2D.isKinematic = false;
 					}

@@ -27,7 +27,7 @@ public class LevelMagicFlyArea : LevelObject
 		BoxCollider2D tmpColCollider2D = colliderExtension.GetComponent<BoxCollider2D> ();
 		// Copies the 2D collider's size and offset onto the 3D touch collider used for clicks,
 		// then disables the 2D one so it does not take part in 2D physics.
-		touchCollider.size = new Vector3 (tmpColCollider2D.size.x, tmpColCollider2D.size.y, touchCollider.size.y);
+		touchCollider.size = new Vector3 (tmpColCollider2D.size.x, tmpColCollider2D.size.y, touchCollider.size.z);
 		touchCollider.center = new Vector3 (colliderExtension.transform.localPosition.x, colliderExtension.transform.localPosition.y, touchCollider.center.z);
 		tmpColCollider2D.enabled = false;
 

@@ -23,7 +23,7 @@ public class LevelTemporaryPhysiscsObject : LevelPhysicsObject
 	{
 		if(collider_in.name == "sensor" && collider_in.transform.parent.name == "bob")
 		{
-			bobTrigger.onColliderOut_evnt -= onColliderEnter;
+			bobTrigger.onColliderEnter_evnt -= onColliderEnter;
 			Invoke("fall", stayTime);
 		}
 	}

@@ -179,9 +179,9 @@ public class LevelTiledDoor : LevelObject
 		}
 		base.StopAllCoroutines();
 		this.isOpened = false;
-		// This is always the negative gap in y, so subtracting it each frame grows y whatever the
-		// y values are.
-		float num = (this.dimensionsOpen.y >= this.dimensionsClose.y) ? (this.dimensionsClose.y - this.dimensionsOpen.y) : (this.dimensionsOpen.y - this.dimensionsClose.y);
+		// The gap from the open to the closed height, so subtracting it each frame moves y toward the
+		// closed size.
+		float num = this.dimensionsOpen.y - this.dimensionsClose.y;
 		this.speed = new Vector2((this.dimensionsOpen.x - this.dimensionsClose.x) / this.completeTime, num / this.completeTime);
 		UnityEngine.Debug.Log("this.dimensionsOpen.y = " + this.dimensionsOpen.y);
 		UnityEngine.Debug.Log("this.dimensionsClose.y = " + this.dimensionsClose.y);
