@@ -74,9 +74,9 @@ public class LevelGhost : LevelObject{
 		if(levelItem.sendEventsEnable[EVENT_IS_SHOWED]){
 			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_IS_SHOWED], this);
 		}
-		// Only a ghost facing left with the hero to its right turns first; one facing right never
-		// turns here.
-		if(transform.position.x < bob.transform.position.x && !isReversed){
+		// A ghost turns first when the hero is behind it: to the right of one facing left, or to
+		// the left of a reversed one facing right.
+		if(transform.position.x < bob.transform.position.x && !isReversed || transform.position.x > bob.transform.position.x && isReversed){
 			toReverse();
 		}else{
 			setState("flies", true);
@@ -110,9 +110,10 @@ public class LevelGhost : LevelObject{
 	}
 
 	IEnumerator goToBob(){
-		// Stops when either x or y matches, since both must differ to continue; the target updates
-		// every frame so it tracks a moving hero, starting from the zero vector on the first step.
-		while(transform.position.x != targetPoint.x && transform.position.y != targetPoint.y){
+		// Stops only when both x and y match; the target starts at the hero and updates every
+		// frame so it tracks a moving hero.
+		targetPoint = new Vector3(bob.transform.position.x, bob.transform.position.y, transform.position.z);
+		while(transform.position.x != targetPoint.x || transform.position.y != targetPoint.y){
 			transform.position = Vector3.MoveTowards(transform.position, targetPoint, Time.deltaTime * speed);
 			targetPoint = new Vector3(bob.transform.position.x, bob.transform.position.y, transform.position.z);
 			yield return Time.deltaTime;

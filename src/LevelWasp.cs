@@ -105,7 +105,7 @@ public class LevelWasp : LevelObject, ILevelEnemy
 	
 	private IEnumerator move()
 	{
-		while (transform.position.x != targetPoint.x && transform.position.y != targetPoint.y)
+		while (transform.position.x != targetPoint.x || transform.position.y != targetPoint.y)
 		{
 			transform.position = Vector3.MoveTowards(transform.position, targetPoint, Time.deltaTime * 5);
 			// The target is refreshed every frame, so the wasp follows Bob as he moves. Speed is 5

@@ -89,6 +89,26 @@ public class Objects1ChaserTests : GameTest
 	}
 
 	[Fact]
+	public void levelGhostWithBobBehindItTurnsAndChasesHimAtHisHeightUntilItReachesHim () {
+		LevelGhost g = null;
+		level (c => {
+			O.spine ("graphics", O.child ("Ghost Clock(Clone)", c).transform);
+			g = ghost (c, "ghost", 4f);
+		});
+		at (g, 4f, L.bob.transform.position.y);
+		NotificationCenter.getI.postNotification ("ghosts_come");
+		Engine.Run (1.05f);
+		Assert.Equal ("turn", anim (g));
+		Engine.Run (2f);
+		Assert.Equal ("flies", anim (g));
+		Assert.False (g.isReversed);
+		Assert.Empty (failed);
+		runUntil (() => failed.Count > 0, 1.5f);
+		Assert.True (g.transform.position.x == L.bob.transform.position.x);
+		Assert.Empty (Engine.Exceptions);
+	}
+
+	[Fact]
 	public void levelWaspLeavesItsGlassOnItsEventAndBitesBob () {
 		LevelWasp w = null;
 		level (c => {
@@ -98,7 +118,10 @@ public class Objects1ChaserTests : GameTest
 		Assert.Equal ("under_glass", anim (w));
 		Engine.Run (0.5f);
 		Assert.True (w.transform.position.x == -4f);
+		// Level with Bob, it still flies the whole way to him.
+		at (w, -4f, L.bob.transform.position.y);
 		NotificationCenter.getI.postNotification ("wasp_out");
+		Assert.False (L.bob.isBlocked);
 		Assert.Equal ("fly", anim (w));
 		Assert.Contains ("Bee_FlyingOutFromHive", O.sounds);
 		Engine.Run (0.2f);
