@@ -19,9 +19,9 @@ public class LevelGrinchBoss : LevelObject
 	private GameObject waveThree;
 
 	/// <summary>
-	/// Wave counter starting at 3.
+	/// Wave counter starting at 1.
 	/// </summary>
-	private int currentWave = 3;
+	private int currentWave = 1;
 
 	private GameObject bumblebeeOne;
 	private GameObject bumblebeeTwo;

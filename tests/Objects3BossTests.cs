@@ -55,41 +55,49 @@ public class Objects3BossTests : GameTest
 	}
 
 	[Fact]
-	public void grinchGreetsOpensTheDoorOnTheLastWaveAndCriesWhenBeaten () {
+	public void grinchGreetsShowsItsWavesInTurnAndCriesWhenBeatenOnTheLast () {
 		LevelGrinchBoss grinch = null;
-		LevelTiledDoorSwitch door = null;
-		LevelPhysicsButton button = null;
 		L.load (1, 1, c => {
 			L.template.GetComponent<LevelParams> ().bobBeginOnEnter = false;
-			var arena = Scenes.add ("grinch_arena", c).transform;
-			grinch = item<LevelGrinchBoss> ("grinch", arena);
-			spine ("graphics", grinch.transform);
-			door = tiledDoor<LevelTiledDoorSwitch> ("door", false);
-			door.transform.parent = arena;
-			for (var i = 1; i <= 3; i++) {
-				var b = physicsButton ("Grinch Button " + i, c, 10f * i);
-				button = button ?? b;
-				Scenes.add ("wave_" + i, c);
-			}
-			Scenes.add ("pack_1", GameObject.Find ("wave_3").transform);
-			Scenes.add ("pack_2", GameObject.Find ("wave_3").transform);
-			Scenes.add ("Bumblebee One", c);
-			Scenes.add ("Bumblebee Two", c);
-			trigger ("First Wave Ended Trigger", 40f, 0f, c);
-			trigger ("Second Wave Ended Trigger", 50f, 0f, c);
+			grinch = grinchArena (c);
 		});
-		var wave = L.container.FindChild ("wave_3").gameObject;
+		var door = grinch.transform.parent.FindChild ("door").GetComponent<LevelTiledDoorSwitch> ();
+		LevelPhysicsButton button (int i_in) => GameObject.Find ("Grinch Button " + i_in).GetComponent<LevelPhysicsButton> ();
+		GameObject wave (int i_in) => L.container.FindChild ("wave_" + i_in).gameObject;
+		bool bee (string name_in) => L.container.FindChild ("Bumblebee " + name_in).gameObject.activeSelf;
 		Assert.Equal ("Grinch_greeting", anim (grinch));
-		Assert.False (wave.activeSelf);
+		Assert.False (wave (1).activeSelf);
 		Engine.Run (1.1f);
 		Assert.Equal ("Grinch_sitting", anim (grinch));
-		Assert.True (wave.activeSelf);
+		Assert.True (wave (1).activeSelf);
+		Assert.False (wave (3).activeSelf);
 		Assert.False (L.bob.rigidbody2D.isKinematic);
 		Engine.Run (2f);
 		Assert.True (door.isOpened);
-		Assert.True (L.container.FindChild ("Bumblebee Two").gameObject.activeSelf);
-		Assert.False (L.container.FindChild ("Bumblebee One").gameObject.activeSelf);
-		stepOn (button);
+		Assert.False (bee ("One") || bee ("Two"));
+		stepOn (button (1));
+		Assert.Equal ("Grinch_beat", anim (grinch));
+
+		L.moveBob (40f);
+		Assert.Equal ("Grinch_greeting", anim (grinch));
+		Assert.True (L.bob.rigidbody2D.isKinematic);
+		Engine.Run (1.1f);
+		Assert.True (wave (2).activeSelf);
+		Engine.Run (2f);
+		Assert.True (bee ("One"));
+		stepOn (button (2));
+		Assert.Equal ("Grinch_beat", anim (grinch));
+
+		L.moveBob (50f);
+		var portals = GameObject.Find ("portal_container").transform;
+		Assert.False (portals.FindChild ("second").gameObject.activeSelf);
+		Assert.Same (portals.FindChild ("third").GetComponent<LevelPortal> (), portals.FindChild ("first").GetComponent<LevelPortal> ().connectedPortal);
+		Assert.False (bee ("One"));
+		Engine.Run (1.1f);
+		Assert.True (wave (3).activeSelf);
+		Engine.Run (2f);
+		Assert.True (bee ("Two"));
+		stepOn (button (3));
 		Assert.Equal ("Grinch_beatfinal", anim (grinch));
 		Engine.Run (1.1f);
 		Assert.Equal ("Grinch_crying", anim (grinch));

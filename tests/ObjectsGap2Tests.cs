@@ -270,30 +270,23 @@ public class ObjectsGap2Tests : GameTest
 
 	[Fact]
 	public void beatenGrinchBreaksTheLastIceWithoutFreeingItsWasps () {
-		LevelPhysicsButton button = null;
 		var cubes = new LevelIcecube[3];
 		L.load (1, 1, c => {
 			L.template.GetComponent<LevelParams> ().bobBeginOnEnter = false;
-			var arena = Scenes.add ("grinch_arena", c).transform;
-			spine ("graphics", item<LevelGrinchBoss> ("grinch", arena).transform);
-			tiledDoor<LevelTiledDoorSwitch> ("door", false).transform.parent = arena;
-			for (var i = 1; i <= 3; i++) {
-				var b = physicsButton ("Grinch Button " + i, c, 10f * i);
-				button = button ?? b;
-				Scenes.add ("wave_" + i, c);
-			}
+			grinchArena (c);
 			var wave = GameObject.Find ("wave_3").transform;
-			cubes[0] = icecube (Scenes.add ("pack_1", wave).transform, "icecube_crash_on_final", true);
-			var pack = Scenes.add ("pack_2", wave).transform;
+			cubes[0] = icecube (wave.FindChild ("pack_1"), "icecube_crash_on_final", true);
+			var pack = wave.FindChild ("pack_2");
 			cubes[1] = icecube (pack, "icecube_crash_1", false);
 			cubes[2] = icecube (pack, "icecube_crash_3", true);
-			Scenes.add ("Bumblebee One", c);
-			Scenes.add ("Bumblebee Two", c);
-			trigger ("First Wave Ended Trigger", 40f, 0f, c);
-			trigger ("Second Wave Ended Trigger", 50f, 0f, c);
 		});
+		// The first two waves end at their triggers; the last wave's first press beats the Grinch.
+		foreach (var x in new[] { 40f, 50f }) {
+			Engine.Run (1.1f);
+			L.moveBob (x);
+		}
 		Engine.Run (1.1f);
-		stepOn (button);
+		stepOn (GameObject.Find ("Grinch Button 1").GetComponent<LevelPhysicsButton> ());
 		Engine.Run (1.5f);
 		foreach (var cube in cubes) {
 			Assert.False (cube.transform.FindChild ("colliders").GetChild (0).gameObject.activeSelf);

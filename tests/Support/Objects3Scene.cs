@@ -130,6 +130,31 @@ public static class Objects3Scene
 		c.transform.parent.parent.gameObject.transform.position = new Vector3 (0f, y_in, 0f);
 	}
 
+	// The Grinch's arena as its level holds it: "grinch_arena" with the boss and its "door", "Grinch Button 1-3", "wave_1-3"
+	// (wave 3 with "pack_1" and "pack_2"), both bumblebees, the wave-end triggers at x 40 and 50 and a
+	// "portal_container" of the portals "first", "second" and "third".
+	public static LevelGrinchBoss grinchArena (Transform parent_in) {
+		var arena = Scenes.add ("grinch_arena", parent_in).transform;
+		var grinch = item<LevelGrinchBoss> ("grinch", arena);
+		spine ("graphics", grinch.transform);
+		Objects2Scene.tiledDoor<LevelTiledDoorSwitch> ("door", false).transform.parent = arena;
+		for (var i = 1; i <= 3; i++) {
+			physicsButton ("Grinch Button " + i, parent_in, 10f * i);
+			Scenes.add ("wave_" + i, parent_in);
+		}
+		Scenes.add ("pack_1", GameObject.Find ("wave_3").transform);
+		Scenes.add ("pack_2", GameObject.Find ("wave_3").transform);
+		Scenes.add ("Bumblebee One", parent_in);
+		Scenes.add ("Bumblebee Two", parent_in);
+		trigger ("First Wave Ended Trigger", 40f, 0f, parent_in);
+		trigger ("Second Wave Ended Trigger", 50f, 0f, parent_in);
+		var portals = Scenes.add ("portal_container", parent_in).transform;
+		foreach (var name in new[] { "first", "second", "third" }) {
+			item<LevelPortal> (name, portals);
+		}
+		return grinch;
+	}
+
 	// Gravity the stand-in physics lacks: every dynamic body of T that is not moving falls.
 	public static void fall<T> () where T : Component {
 		foreach (var t in UnityEngine.Object.FindObjectsOfType<T> ()) {
