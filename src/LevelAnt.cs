@@ -104,10 +104,10 @@ public class LevelAnt : LevelObject
 		graphix.loop = false;
 		graphix.AnimationName = customAnimName;
 		graphix.state.End += onCustomAnimShowed;
-		// Only checks that a sound is set; the played sound is fixed and delayed 0.7 seconds.
+		// The configured sound, if any, plays 0.7 seconds in.
 		if(customAnimSound != string.Empty)
 		{
-			DelayPlaySound("ant_joyful", 0.7f);
+			DelayPlaySound(customAnimSound, 0.7f);
 		}
 	}
 		

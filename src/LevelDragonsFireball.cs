@@ -118,7 +118,7 @@ public class LevelDragonsFireball:LevelObject
 		{
 			// Flips x and sets y to -speed times the sign of y; y must not be zero here or the
 			// division gives NaN.
-			rigidbody2D.velocity = new Vector2(-rigidbody2D.velocity.x, -speed*rigidbody2D.velocity.y/rigidbody2D.velocity.y);
+			rigidbody2D.velocity = new Vector2(-rigidbody2D.velocity.x, -speed*rigidbody2D.velocity.y/Mathf.Abs(rigidbody2D.velocity.y));
 		}
 		else 
 		{

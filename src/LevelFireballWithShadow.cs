@@ -210,27 +210,23 @@ public class LevelFireballWithShadow : LevelObject
 			
 			crash();
 		}
-
-		if(collider_in.transform.parent.parent.name == "ground")
+		else if(collider_in.transform.parent.parent.name == "ground")
 		{
 			crash();
 		}
-
-		if(collider_in.transform.parent.parent.GetComponent<LevelBlockGun>() != null)
+		else if(collider_in.transform.parent.parent.GetComponent<LevelBlockGun>() != null)
 		{
 			collider_in.transform.parent.parent.GetComponent<LevelBlockGun>().crash();
 
 			crash();
 		}
-
-		if(collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>() != null)
+		else if(collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>() != null)
 		{
 			collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>().buttonPressed(true);
 			
 			crash();
 		}
-
-		if(collider_in.transform.parent.GetComponent<LevelSkeleton>() != null)
+		else if(collider_in.transform.parent.GetComponent<LevelSkeleton>() != null)
 		{
 			LevelSkeleton levelSkeleton = collider_in.transform.parent.GetComponent<LevelSkeleton>();
 
@@ -238,9 +234,8 @@ public class LevelFireballWithShadow : LevelObject
 			
 			crash();
 		}
-
-		// Any solid collider ends the fall, so several checks above may call crash for one hit.
-		if(!collider_in.isTrigger)
+		// Any other solid collider ends the fall too; only one check crashes the ball per hit.
+		else if(!collider_in.isTrigger)
 		{
 			crash();
 		}

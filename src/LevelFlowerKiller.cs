@@ -47,6 +47,9 @@ public class LevelFlowerKiller : LevelObject
 
 			touchItemUtil.cursorState = "arrow";
 
+			// As in hideFlower, a tap no longer hides the flower once it holds the hero.
+			touchZone.OnDown -= hideFlower;
+
 			bob = collider_in.transform.parent.GetComponent<BobController>();
 
 			// The hero's Rigidbody2D is removed so physics cannot fight the scripted pull below.

@@ -79,6 +79,7 @@ public class LevelFrog : LevelObject, ILevelEnemy{
 	public void Crying(){
 		isSleep = true;
 		PlaySound("Frog_Sad");
+		stopModificator = 0;
 		changeState("transition_to_cry", false);
 		gameObject.rigidbody2D.isKinematic = true;
 		graphics.state.Complete += loopCrying;
@@ -182,7 +183,7 @@ public class LevelFrog : LevelObject, ILevelEnemy{
 			PlaySound("Frog_Bellowing");
 			if(isSleep){
 				changeState("wakes", false);
-				prepareToEat(null, 0, 0);
+				graphics.state.Complete += prepareToEat;
 			}else{
 				prepareToEat(null, 0, 0);
 			}

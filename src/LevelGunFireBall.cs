@@ -50,8 +50,8 @@ public class LevelGunFireBall : LevelObject{
 	}
 
 	void onTriggerEnter(Collider2D collider_in){
-		// Several checks below can match the same collider; each calls crash, which must tolerate
-		// repeated calls within one contact.
+		// From the ground on, only the first matching check crashes the ball, so one contact
+		// crashes it once.
 		if(collider_in.name == "sensor" && collider_in.transform.parent.name == "bob" && !collider_in.transform.parent.GetComponent<BobController>().isFailed){
 			collider_in.transform.parent.GetComponent<BobController>().fire();
 			crash();
@@ -65,36 +65,24 @@ public class LevelGunFireBall : LevelObject{
 		
 		if(collider_in.transform.parent.parent.name == "ground"){
 			crash();
-		}
-
-		if(collider_in.transform.parent.parent.GetComponent<LevelBlockGun>() != null){
+		}else if(collider_in.transform.parent.parent.GetComponent<LevelBlockGun>() != null){
 			collider_in.transform.parent.parent.GetComponent<LevelBlockGun>().crash();
 			crash();
-		}
-
-		if(collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>() != null){
+		}else if(collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>() != null){
 			collider_in.transform.parent.parent.GetComponent<LevelPhysicsButton>().buttonPressed(true);
 			crash();
-		}
-
-		if(collider_in.transform.parent.parent.GetComponent<LevelBumblebee>() != null){
+		}else if(collider_in.transform.parent.parent.GetComponent<LevelBumblebee>() != null){
 			collider_in.transform.parent.parent.GetComponent<LevelBumblebee>().fire();
 			crash();
-		}
-
-		if(collider_in.transform.parent.GetComponent<LevelFrog>() != null){
+		}else if(collider_in.transform.parent.GetComponent<LevelFrog>() != null){
 			collider_in.transform.parent.GetComponent<LevelFrog>().fire();
 			crash();
-		}
-
-		if(collider_in.transform.parent.GetComponent<LevelSkeleton>() != null){
+		}else if(collider_in.transform.parent.GetComponent<LevelSkeleton>() != null){
 			Debug.Log("skeleton detected");
 			collider_in.transform.parent.GetComponent<LevelSkeleton>().fire();
 			crash();
-		}
-
-		// Any solid collider stops the ball even if no handler above matched.
-		if(!collider_in.isTrigger){
+		}else if(!collider_in.isTrigger){
+			// A solid collider that no check above matched stops the ball too.
 			crash();
 		}
 	}

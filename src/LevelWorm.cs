@@ -53,8 +53,7 @@ public class LevelWorm : LevelObject, ILevelEnemy
 			if (collider_in.transform.parent.name == "bob")
 			{
 				// The stay handler is attached only once Bob's sensor enters, so overlap checks
-				// run only while Bob is inside. Each entry adds it again, and every copy fires on
-				// each stay.
+				// run only while Bob is inside. His exit removes it again, so one copy is attached.
 				this.colliderExtension.onColliderStay_evnt += new Action<Collider2D>(this.onColliderStay);
 			}
 		}
@@ -102,6 +101,7 @@ public class LevelWorm : LevelObject, ILevelEnemy
 			// When the knock animation next completes, the worm goes back to "statics". The idle
 			// handler is attached again on every exit.
 			this.graphix.state.Complete += new AnimationState.CompleteDelegate(this.idle);
+			this.colliderExtension.onColliderStay_evnt -= new Action<Collider2D>(this.onColliderStay);
 			base.PlaySound("Stop_Worm_Knocks");
 		}
 	}

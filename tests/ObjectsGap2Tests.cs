@@ -310,6 +310,8 @@ public class ObjectsGap2Tests : GameTest
 		});
 		Assert.Equal ("static_1", anim (snow));
 		L.moveBob (-4.6f);
+		// The frog wakes before it turns and pulls Bob in.
+		Engine.Run (1f);
 		runUntil (() => anim (snow) == "click_1", 1f);
 		Assert.True (L.bob.gameObject.activeSelf);
 		Assert.Empty (Engine.Exceptions);

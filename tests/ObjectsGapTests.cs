@@ -78,6 +78,8 @@ public class ObjectsGapTests : GameTest
 		Assert.Equal ("sleeps", anim (sleeper));
 		Assert.Equal ("cook", anim (cook));
 		L.moveBob (-4.6f);
+		Assert.Equal ("wakes", anim (sleeper));
+		Engine.Run (1.05f);
 		Assert.Equal ("rightabout", anim (sleeper));
 		Assert.Equal (1f, sleeper.graphics ().transform.localScale.x);
 		runUntil (() => failed.Count > 0, 1f);
