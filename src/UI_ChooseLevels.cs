@@ -142,7 +142,7 @@ public class UI_ChooseLevels : MonoBehaviour
 		}
 
 		//Расставляем левели
-		int currentBonusLevelInd = 0;
+		int currentLevelInd = 0;
 		foreach(XmlNode node in levelsList_in)
 		{
 			// Save nodes are looked up by 1-based level number in the current chapter.
@@ -166,8 +166,8 @@ public class UI_ChooseLevels : MonoBehaviour
 				continue;
 			}
 			
-			// Despite its name, this index counts regular levels placed so far.
-			GameObject chooseLevelItemObj = Levels[currentBonusLevelInd].gameObject;
+			// This index counts regular levels placed so far.
+			GameObject chooseLevelItemObj = Levels[currentLevelInd].gameObject;
 
 			chooseLevelItemObj.GetComponent<tk2dUIItem>().OnUpUIItem += onChooseLevelClick;
 			
@@ -185,7 +185,7 @@ public class UI_ChooseLevels : MonoBehaviour
 			
 			firstLevelInY = ((levelNum - 1)/5) * 100/100;
 
-			currentBonusLevelInd++;
+			currentLevelInd++;
 		}
 	}
 

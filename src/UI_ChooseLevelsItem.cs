@@ -17,7 +17,7 @@ public class UI_ChooseLevelsItem : MonoBehaviour
 	public void configurate(bool isLocked_in, int starsState_in, int puzzleNum_in, string puzzleState_in, int levelNum_in, int chapterNum_in)
 	{
 		// "true" and "new" both count as a collected piece.
-		bool temp = (puzzleState_in == "true" || puzzleState_in == "new") ? true : false;
+		bool isPuzzleTaken = (puzzleState_in == "true" || puzzleState_in == "new") ? true : false;
 
 		// Sprite name is the template plus chapter number, e.g. "pl_lev_open_r2".
 		string levelTemplate = (isLocked_in) ? "pl_lev_close_r" : "pl_lev_open_r";
@@ -36,7 +36,7 @@ public class UI_ChooseLevelsItem : MonoBehaviour
 			puzzle.gameObject.SetActive(!isLocked_in);
 			
 			string puzzleTemplate = "puzzle_fo_pl_lev_";
-			puzzleTemplate += (temp) ? "yes" : "no";
+			puzzleTemplate += (isPuzzleTaken) ? "yes" : "no";
 			
 			puzzle.SetSprite(puzzleTemplate);
 		}

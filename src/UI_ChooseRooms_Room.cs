@@ -125,7 +125,7 @@ public class UI_ChooseRooms_Room : MonoBehaviour {
 		}
 	}
 
-    private void unlockAnimShowed(Spine.AnimationState ReadState, int trackIndex)
+    private void unlockAnimShowed(Spine.AnimationState state, int trackIndex)
     {
         // Restores the tile hidden for the unlock animation and unsubscribes, so this runs only
         // once.
