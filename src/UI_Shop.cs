@@ -42,44 +42,43 @@ public class UI_Shop : MonoBehaviour
 
 	public static UI_Shop add(bool withAnimation = true, bool isTutorialMode_in = false, Transform toContainer = null, string newSkinName = "", string teaser_name_in = "")
 	{
-		UI_Shop layer;
+		UI_Shop shop;
 		// Reuses an existing shop found by the name "Shop" (or the hidden one), so the rename below
 		// is what makes a second call reuse the instance instead of spawning another.
 		if(GameObject.Find("Shop") == null && hiddenShop == null){
 
 			//GameObject
 			GameObject link = Resources.Load ("prefabs/UI/Shop") as GameObject;
-			GameObject PostGo = Instantiate (link) as GameObject;
+			GameObject shopObj = Instantiate (link) as GameObject;
 
 			//Configure
 			if(withAnimation){
-				var c = new GameObject("Shop Container");
-				PostGo.transform.parent = c.transform;
+				var container = new GameObject("Shop Container");
+				shopObj.transform.parent = container.transform;
 				if(GameObject.Find("level_template")!=null){
-					c.transform.position = new Vector3 (4.8f, 3.2f);
+					container.transform.position = new Vector3 (4.8f, 3.2f);
 				}
 				//if toContainer
 				if(toContainer != null){
-					c.transform.parent = toContainer;
+					container.transform.parent = toContainer;
 				}
 				// Z is 70 in front of the camera's Z so the shop draws over the scene behind it.
-				var pos = Application.loadedLevelName.Contains("Level") ? new Vector3 (4.8f, 3.2f, tk2dCamera.Instance.transform.position.z+70) : new Vector3 (0, 0, tk2dCamera.Instance.transform.position.z+70);
-				c.transform.position = pos;
+				container.transform.position = Application.loadedLevelName.Contains("Level") ? new Vector3 (4.8f, 3.2f, tk2dCamera.Instance.transform.position.z+70) : new Vector3 (0, 0, tk2dCamera.Instance.transform.position.z+70);
 			}else{
-				PostGo.GetComponent<Animator>().enabled = false;
-				PostGo.transform.position = new Vector3 (tk2dCamera.Instance.transform.position.x, tk2dCamera.Instance.transform.position.y, tk2dCamera.Instance.transform.position.z+70);
+				shopObj.GetComponent<Animator>().enabled = false;
+				shopObj.transform.position = new Vector3 (tk2dCamera.Instance.transform.position.x, tk2dCamera.Instance.transform.position.y, tk2dCamera.Instance.transform.position.z+70);
 			}
-			PostGo.name = "Shop";
+			shopObj.name = "Shop";
 
-			layer = PostGo.GetComponent<UI_Shop> ();
+			shop = shopObj.GetComponent<UI_Shop> ();
 		}else{
-			layer = hiddenShop != null ? hiddenShop : (GameObject.Find ("Shop")).GetComponent<UI_Shop> ();
-			layer.isEnabled = true;
+			shop = hiddenShop != null ? hiddenShop : (GameObject.Find ("Shop")).GetComponent<UI_Shop> ();
+			shop.isEnabled = true;
 		}
-		layer.isNeedAnimation = withAnimation;
-		layer.isTutorialMode = isTutorialMode_in;
-		layer.show (newSkinName);
-		return layer;
+		shop.isNeedAnimation = withAnimation;
+		shop.isTutorialMode = isTutorialMode_in;
+		shop.show (newSkinName);
+		return shop;
 	}
 
 	void Start()
@@ -115,12 +114,12 @@ public class UI_Shop : MonoBehaviour
 	void configForTutorialMode(){
 		//GameObject
 		GameObject link = Resources.Load ("prefabs/UI/Shop Tutorial") as GameObject;
-		var PostGo = Instantiate (link) as GameObject;
-		PostGo.name = "Shop Tutorial";
-		PostGo.transform.parent = this.transform;
-		PostGo.transform.localPosition = new Vector3 (0, 0, -10);
-		PostGo.transform.FindChild ("bubble_container").FindChild ("bubble").GetComponent<LevelBubbleHint>().forcedAnimate();
-		PostGo.transform.FindChild ("hint_select_skin").GetComponent<LevelHint>().forcedAnimate();
+		var tutorialObj = Instantiate (link) as GameObject;
+		tutorialObj.name = "Shop Tutorial";
+		tutorialObj.transform.parent = this.transform;
+		tutorialObj.transform.localPosition = new Vector3 (0, 0, -10);
+		tutorialObj.transform.FindChild ("bubble_container").FindChild ("bubble").GetComponent<LevelBubbleHint>().forcedAnimate();
+		tutorialObj.transform.FindChild ("hint_select_skin").GetComponent<LevelHint>().forcedAnimate();
 	}
 
 	//---- SHOW / HIDE ------//
@@ -245,14 +244,14 @@ public class UI_Shop : MonoBehaviour
 				break;
 			}
 
-			var data_1 = data[i] as XmlNode;
+			var skinData = data[i] as XmlNode;
 
-			if (data_1.Attributes["need_chapter"].Value == "4")
+			if (skinData.Attributes["need_chapter"].Value == "4")
 				continue;
 
 			GameObject skin = Instantiate (skinPrefab) as GameObject;
 			skin.transform.parent = skinsContainer.transform;
-			skin.name = data_1.Attributes ["name"].Value;
+			skin.name = skinData.Attributes ["name"].Value;
 			// lineColumn is the page, so index 7 (page 1, column 1, row 0) lands at x = 1 + 5.586
 			// + 1.85 = 8.436, y = -1.14.
 			skin.transform.localPosition = new Vector3 (1 + lineColumn * 1.862f * 3 + 1.85f * itemCol, -1.14f - itemRow * 2.48f, 0);
@@ -262,9 +261,9 @@ public class UI_Shop : MonoBehaviour
 			bool isCurrentSkin = skinsConfig.Attributes ["current_skin"].Value == skin.name;
 			// In the tutorial everything after the first two skins is shown as locked.
 			if (isTutorialMode && i > 1)
-				_skin.configurate (isCurrentSkin, true, data_1);
+				_skin.configurate (isCurrentSkin, true, skinData);
 			else
-				_skin.configurate (isCurrentSkin, !Convert.ToBoolean(data_1.Attributes["is_available"].Value), data_1);
+				_skin.configurate (isCurrentSkin, !Convert.ToBoolean(skinData.Attributes["is_available"].Value), skinData);
 
 			//set current skin page
 			if(isCurrentSkin && onSkinName == string.Empty) currentSkinPage = i / 6;
@@ -286,7 +285,7 @@ public class UI_Shop : MonoBehaviour
 			}
 
 			// A requested skin name overrides the page of the current skin.
-			if(onSkinName != string.Empty && onSkinName == data_1.Attributes["name"].Value)
+			if(onSkinName != string.Empty && onSkinName == skinData.Attributes["name"].Value)
 			{
 				currentSkinPage = i / 6;
 			}
@@ -307,10 +306,9 @@ public class UI_Shop : MonoBehaviour
 
 	private void clearSkinsContainer()
 	{
-		int num = skinsContainer.transform.childCount;
 		// Runs backwards because DestroyImmediate removes the child at once and shifts later
 		// indices.
-		for (int i = num - 1; i >= 0; i--)
+		for (int i = skinsContainer.transform.childCount - 1; i >= 0; i--)
 		{
 			// Immediate rather than deferred so childCount is already zero when the container is
 			// refilled in the same frame.
