@@ -316,10 +316,9 @@ public class UI_LevelCompletePanel : MonoBehaviour
 
 	void checkAnalitics()
 	{
-		string _event = "LevelComplete";
 		System.Collections.Generic.Dictionary<string, object> customData = new System.Collections.Generic.Dictionary<string, object>();
 		// Level number is zero-padded to two digits, e.g. level 7 in chapter 1 gives "Level_07_1".
-		customData.Add("LevelName", "Level_" + getL() + "_" + Game.getI.currentChapter);
+		customData.Add("LevelName", "Level_" + getPaddedLevelNum() + "_" + Game.getI.currentChapter);
 		customData.Add("StarsCompleted", "Stars_" + LevelParams.getInstance().getNumOfStars());
 		// Levels without a puzzle report "NA" instead of True or False.
 		customData.Add("PuzzleCollected", LevelParams.getInstance().isLevelWithPuzzle ? LevelParams.getInstance().getIsPuzzleCollected().ToString() : "NA");
@@ -327,10 +326,10 @@ public class UI_LevelCompletePanel : MonoBehaviour
 		customData.Add("TotalStars", SavesManager.getI.getNumOfCollectedStars());
 		customData.Add("Outfit", Game.getI.currentSkin);
 
-		UnityAnalyticsIntegration.CustomEvent(_event, customData);
+		UnityAnalyticsIntegration.CustomEvent("LevelComplete", customData);
 	}
 
-	string getL()
+	string getPaddedLevelNum()
 	{
 		int levelIndex = Game.getI.currentLevel;
 

@@ -98,7 +98,7 @@ using UnityEngine;
         {
             ((tk2dSprite)puzzlePieces[Convert.ToInt32(newPuzzles[i].ToString()) - 1]).color = new Color(255f, 255f, 255f, 0);
             ((tk2dSprite)puzzlePieces[Convert.ToInt32(newPuzzles[i].ToString()) - 1]).SetSprite("fragment_" + Convert.ToInt32(newPuzzles[i].ToString()) + "_r" + currentChapter);
-            newPieces.Add((tk2dSprite)puzzlePieces[Convert.ToInt32(newPuzzles[i].ToString()) - 1]);
+            newPieces.Add(puzzlePieces[Convert.ToInt32(newPuzzles[i].ToString()) - 1]);
             SoundsManager.getI().callAction("puzzle_appear");
         }
     }
