@@ -150,7 +150,7 @@ public class BobController : LevelObject {
 		// unsubscribes itself from End so it fires only once.
 		if (specialStartAnim != string.Empty) {
 			if (specialStartAnim == "appearance") {
-				Invoke("PlayS", 3f);
+				Invoke("playBedDownSound", 3f);
 			}
 			
 			changeIsBlocked(true);
@@ -161,12 +161,12 @@ public class BobController : LevelObject {
 	}
 	
 	
-	private void PlayS() {
+	private void playBedDownSound() {
 		PlaySound("Bob_BedDown");
 	}
 	
 	
-	private void afterSpecialAnim(Spine.AnimationState state, int x) {
+	private void afterSpecialAnim(Spine.AnimationState state, int trackIndex) {
 		bob.state.End -= afterSpecialAnim;
 		
 		changeIsBlocked(false);
@@ -558,8 +558,8 @@ public class BobController : LevelObject {
 		changeIsBlocked(false);		
 		changeState("in_sink_statics");
 		
-		if (levelItem.sendEventsEnable[0]) {
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[0], this); //EVENT_IS_STOPPED
+		if (levelItem.sendEventsEnable[EVENT_IS_STOPPED]) {
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_IS_STOPPED], this);
 		}
 	}
 	
@@ -616,8 +616,8 @@ public class BobController : LevelObject {
 		
 		
 		
-		if (levelItem.sendEventsEnable[1]) {
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[1], this); //EVENT_IS_UNSTOPPED
+		if (levelItem.sendEventsEnable[EVENT_IS_UNSTOPPED]) {
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_IS_UNSTOPPED], this);
 		}
 		
 	}
