@@ -94,9 +94,9 @@ public class AchievementsManager {
         }
         else
         {
-            TextAsset achievError = (TextAsset)Resources.Load("achievements_template", typeof(TextAsset));
+            TextAsset achievTemplate = (TextAsset)Resources.Load("achievements_template", typeof(TextAsset));
             _AchievementXML = new XmlDocument();
-            AchievementXML.LoadXml(achievError.text);
+            AchievementXML.LoadXml(achievTemplate.text);
         }
         saveDocument();
     }

@@ -64,8 +64,8 @@ public class GameMusicController_new : MonoBehaviour
             r = GameObject.Find("PlaylistController").GetComponent<GameMusicController_new>();
         else
         {
-            UnityEngine.Object soundsManagerAsObject = Resources.Load("Audio/PlaylistController");
-            GameObject temp = Instantiate(soundsManagerAsObject) as GameObject;
+            UnityEngine.Object playlistControllerAsObject = Resources.Load("Audio/PlaylistController");
+            GameObject temp = Instantiate(playlistControllerAsObject) as GameObject;
             temp.name = "PlaylistController";
             r = temp.GetComponent<GameMusicController_new>();
         }

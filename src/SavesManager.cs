@@ -199,19 +199,19 @@ public class SavesManager
 	/// Returns the same star sum as getNumOfCollectedStars.
 	/// </summary>
 	public int getLevelNum() {
-		int numLevel = 0;
+		int numOfStars = 0;
 		XmlNode roomsSaves = getRoomsSaves();
 		foreach(XmlNode chapterSaves in roomsSaves.ChildNodes) {
 			foreach(XmlNode levelSaves in chapterSaves.ChildNodes) {
-				numLevel = numLevel + Convert.ToInt32(levelSaves.Attributes["stars"].Value);
+				numOfStars = numOfStars + Convert.ToInt32(levelSaves.Attributes["stars"].Value);
 			}
 		}
-	    return numLevel;
+	    return numOfStars;
 	}
 	public bool getAvailableLevel(int _ch, int _lvl)
 	{
-		XmlNode roomsSaves = getLevelSaves(_ch, _lvl);
-		return (roomsSaves.Attributes["is_available"].Value == "true");
+		XmlNode levelSaves = getLevelSaves(_ch, _lvl);
+		return (levelSaves.Attributes["is_available"].Value == "true");
 	}
 	public bool getAvailableRoom(int _ch)
 	{
@@ -376,8 +376,8 @@ public class SavesManager
 	public void setMusic(bool value)
 	{
 		
-		XmlNode currLang = prefs.SelectSingleNode("//prefs/music");
-		currLang.InnerText = value.ToString();
+		XmlNode music = prefs.SelectSingleNode("//prefs/music");
+		music.InnerText = value.ToString();
 		save();
 	}
 	
@@ -402,8 +402,8 @@ public class SavesManager
 	public void setCloud(bool value)
 	{
 		
-		XmlNode sounds = prefs.SelectSingleNode("//prefs/cloud");
-		sounds.InnerText = value.ToString();
+		XmlNode cloud = prefs.SelectSingleNode("//prefs/cloud");
+		cloud.InnerText = value.ToString();
 		save();
 	}
 	
@@ -430,8 +430,8 @@ public class SavesManager
 	{
 		
 		// nameChapter is used directly as an element name under prefs.
-		XmlNode okreview = prefs.SelectSingleNode("//prefs/"+nameChapter);
-		okreview.InnerText = value.ToString();
+		XmlNode chapterReview = prefs.SelectSingleNode("//prefs/"+nameChapter);
+		chapterReview.InnerText = value.ToString();
 		save();
 	}
 
@@ -439,8 +439,8 @@ public class SavesManager
 	{
 
 		for (int i = 2; i <= 4; i++) {
-			XmlNode okreview = prefs.SelectSingleNode ("//prefs/chapter_" + i);
-			okreview.InnerText = "False";
+			XmlNode chapterReview = prefs.SelectSingleNode ("//prefs/chapter_" + i);
+			chapterReview.InnerText = "False";
 		}
 		save();
 	}
