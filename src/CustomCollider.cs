@@ -41,8 +41,7 @@ public class CustomCollider : MonoBehaviour
 		
 		// Each collider gets its own instance of the loaded material, so editing it at runtime
 		// does not touch other colliders.
-		PhysicsMaterial2D physicsMaterial2D = Instantiate(mterialResourced) as PhysicsMaterial2D;
-		gameObject.GetComponent<Collider2D>().sharedMaterial = physicsMaterial2D;
+		gameObject.GetComponent<Collider2D>().sharedMaterial = Instantiate(mterialResourced) as PhysicsMaterial2D;
 	}
 	
 	/// <summary>

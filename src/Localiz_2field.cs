@@ -54,9 +54,9 @@ public class Localiz_2field : MonoBehaviour {
 		// For keys other than SOUND and MUSIC, txt2 keeps its previous value. At first it is null,
 		// which concatenates as empty and leaves a trailing space.
 		if(Key == "SOUND"){
-			bool btwo = SavesManager.getI.getSounds() ;
-			Debug.Log(btwo);
-			if ( btwo) {
+			bool soundsOn = SavesManager.getI.getSounds() ;
+			Debug.Log(soundsOn);
+			if ( soundsOn) {
 				txt2 = LanguageManager.Instance.GetTextValue ("ON").Replace ("\\n", "\n");
 			}
 			else{
@@ -64,8 +64,8 @@ public class Localiz_2field : MonoBehaviour {
 			}
 		}
 		if(Key == "MUSIC"){
-			bool bthree = SavesManager.getI.getMusic() ;
-			if ( bthree) {
+			bool musicOn = SavesManager.getI.getMusic() ;
+			if ( musicOn) {
 				txt2 = LanguageManager.Instance.GetTextValue ("ON").Replace ("\\n", "\n");
 			}
 			else{
