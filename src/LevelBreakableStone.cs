@@ -41,9 +41,9 @@ public class LevelBreakableStone : LevelObject {
 	/// destroyed.
 	/// </summary>
 	private void removeStone(Spine.AnimationState state, int trackIndex, int loopCount) {
-		if(levelItem.sendEventsEnable[0]) 
+		if(levelItem.sendEventsEnable[EVENT_IS_PRESSED]) 
 		{
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[0], this);
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_IS_PRESSED], this);
 		}
 		skeletonGraphics.state.Complete -= removeStone;
 		

@@ -62,26 +62,26 @@ public class LevelBubbleHint : LevelObject
 	/// </summary>
 	public override void addEventsToNotificationCenter() {
 		base.addEventsToNotificationCenter();
-		if(levelItem.ownEventsEnable[0]) {
-			NotificationCenter.getI.addCallback(levelItem.ownEvents[0], animate);
+		if(levelItem.ownEventsEnable[TO_ANIMATE]) {
+			NotificationCenter.getI.addCallback(levelItem.ownEvents[TO_ANIMATE], animate);
 		}
-		if(levelItem.ownEventsEnable[1]) {
-			NotificationCenter.getI.addCallback(levelItem.ownEvents[1], hide);
+		if(levelItem.ownEventsEnable[TO_HIDE]) {
+			NotificationCenter.getI.addCallback(levelItem.ownEvents[TO_HIDE], hide);
 		}
-		if(levelItem.ownEventsEnable[2]) {
-			NotificationCenter.getI.addCallback(levelItem.ownEvents[2], hide);
+		if(levelItem.ownEventsEnable[TO_HIDE_AGAIN]) {
+			NotificationCenter.getI.addCallback(levelItem.ownEvents[TO_HIDE_AGAIN], hide);
 		}
 	}
 	
 	protected override void removeEventsFromNotificationCenter() {
 		base.removeEventsFromNotificationCenter();
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[0], animate);
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[1], hide);
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[2], hide);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_ANIMATE], animate);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE], hide);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE_AGAIN], hide);
 	}
 	
 	private void animate(object sender) {
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[0], animate);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_ANIMATE], animate);
 		isShowed = true;
 		StartCoroutine("fadeInAnim");
 		StartCoroutine("fadeInTextAnim");
@@ -132,8 +132,8 @@ public class LevelBubbleHint : LevelObject
 	}
 	
 	private void hide(object sender) {
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[1], hide);
-		NotificationCenter.getI.removeCallback(levelItem.ownEvents[2], hide);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE], hide);
+		NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE_AGAIN], hide);
 		StopCoroutine("fadeInAnim");
 		StopCoroutine("fadeInTextAnim");
 		StartCoroutine("fadeOutAnim");

@@ -41,9 +41,9 @@ public class LevelBubblePlatform : LevelObject {
 	private void onColliderStay(Collider2D collider_in) {
 		if(collider_in.name == "sensor" && collider_in.transform.parent.name == "bob") {
 			if(Vector3.Distance(new Vector3(transform.position.x, 0.0f), new Vector3(collider_in.transform.parent.position.x, 0.0f)) <= 0.1f) {
-				if(levelItem.sendEventsEnable[0]) 
+				if(levelItem.sendEventsEnable[EVENT_BOB_HERE]) 
 				{
-					NotificationCenter.getI.postNotification(levelItem.sendEvents[0], this);
+					NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BOB_HERE], this);
 				}
 				
 				collider_in.transform.parent.GetComponent<BobController>().onBubbleBegin();
@@ -70,9 +70,9 @@ public class LevelBubblePlatform : LevelObject {
 	}
 	
 	private void enableBubble() {
-		if(levelItem.sendEventsEnable[0]) 
+		if(levelItem.sendEventsEnable[EVENT_BOB_HERE]) 
 		{
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[0], this);
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BOB_HERE], this);
 		}
 		PlaySound("Bubble_CatchingBob");
 		bob.onBubbleBegin();

@@ -64,28 +64,28 @@ public class LevelDoor : LevelObject
 		base.addEventsToNotificationCenter();
 		// Slot 0 of the level item's events opens the door and slot 1 closes it, each only when
 		// that slot is enabled.
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 
 	protected override void removeEventsFromNotificationCenter()
 	{
 		base.removeEventsFromNotificationCenter();
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
 			// The callback is removed through a new delegate. That matches the one added only if
 			// NotificationCenter compares delegates by equality.
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 

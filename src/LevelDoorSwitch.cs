@@ -11,12 +11,12 @@ public class LevelDoorSwitch : LevelDoor
 
 	public override void addEventsToNotificationCenter()
 	{
-		NotificationCenter.getI.addCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.switchDoor));
+		NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_SWITCH_DOOR], new NotificationCenter.callback(this.switchDoor));
 	}
 
 	protected override void removeEventsFromNotificationCenter()
 	{
-		NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.switchDoor));
+		NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_SWITCH_DOOR], new NotificationCenter.callback(this.switchDoor));
 	}
 
 	/// <summary>

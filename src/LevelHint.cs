@@ -73,15 +73,15 @@ public class LevelHint : LevelObject {
 	protected override void removeEventsFromNotificationCenter(){
 		base.removeEventsFromNotificationCenter();
 		// Indices 0, 1 and 2 match TO_ANIMATE, TO_HIDE and TO_HIDE2.
-		if(levelItem.ownEventsEnable[0]){
+		if(levelItem.ownEventsEnable[TO_ANIMATE]){
 			NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_ANIMATE], animate);//показать подсказку при биспроигрыше
 		}
 
-		if(levelItem.ownEventsEnable[1]){
+		if(levelItem.ownEventsEnable[TO_HIDE]){
 			NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE], hide);//скрыть подсказку, если нет победы						
 		}			
 
-		if(levelItem.ownEventsEnable[2]){
+		if(levelItem.ownEventsEnable[TO_HIDE2]){
 			NotificationCenter.getI.removeCallback(levelItem.ownEvents[TO_HIDE2], hide);//скрыть подсказку, если нет победы						
 		}			
 	}

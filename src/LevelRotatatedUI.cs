@@ -130,9 +130,9 @@ public class LevelRotatatedUI : LevelObject
 
 		if(rotAngle != lastAngle)
 		{
-			if (this.levelItem.sendEventsEnable [0]) 
+			if (this.levelItem.sendEventsEnable [EVENT_CHANGED]) 
 			{
-				NotificationCenter.getI.postNotification(this.levelItem.sendEvents[0], this);
+				NotificationCenter.getI.postNotification(this.levelItem.sendEvents[EVENT_CHANGED], this);
 			} 
 		}
 	}

@@ -121,26 +121,26 @@ public class LevelTiledDoor : LevelObject
 	public override void addEventsToNotificationCenter()
 	{
 		base.addEventsToNotificationCenter();
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 
 	protected override void removeEventsFromNotificationCenter()
 	{
 		base.removeEventsFromNotificationCenter();
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 

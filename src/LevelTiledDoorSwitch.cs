@@ -26,12 +26,12 @@ public class LevelTiledDoorSwitch : LevelTiledDoor
 
 	public override void addEventsToNotificationCenter()
 	{
-		NotificationCenter.getI.addCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.switchDoor));
+		NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_SWITCH_DOOR], new NotificationCenter.callback(this.switchDoor));
 	}
 
 	protected override void removeEventsFromNotificationCenter()
 	{
-		NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.switchDoor));
+		NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_SWITCH_DOOR], new NotificationCenter.callback(this.switchDoor));
 	}
 
 	public void switchDoor(UnityEngine.Object sender_in)
