@@ -9,7 +9,7 @@ public class LevelHandlePlatform : LevelObject{
 
 	tk2dUIItem touchZone;
 	bool isHoldNow;
-	Vector3 dimensions;
+	Vector3 grabOffset;
 	ColliderExtension trigger;
 	Vector2 currentTrigger = new Vector2(0,0);
 
@@ -41,7 +41,7 @@ public class LevelHandlePlatform : LevelObject{
 		rigidbody2D.isKinematic = true;
 		// Offset from the platform's origin to the grab point, kept so the platform does not jump
 		// to center under the pointer.
-		dimensions = new Vector3(tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).x - transform.position.x, tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).y - transform.position.y, 0);
+		grabOffset = new Vector3(tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).x - transform.position.x, tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).y - transform.position.y, 0);
 	}
 
 	void unhold(){
@@ -59,26 +59,26 @@ public class LevelHandlePlatform : LevelObject{
 
 			Vector2 velocity = Vector3.zero;			
 
-			float c1 = isMovableX ? tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).x : transform.position.x;
-			float c2 = isMovableY ? tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).y : transform.position.y;
+			float targetX = isMovableX ? tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).x : transform.position.x;
+			float targetY = isMovableY ? tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition).y : transform.position.y;
 
-			Vector3 targetPosition = new Vector3(c1, c2, transform.position.z);
+			Vector3 targetPosition = new Vector3(targetX, targetY, transform.position.z);
 			
 			// A locked axis must not carry a grab offset, or the target would drift on that axis.
 			if(!isMovableX){
-				dimensions.x = 0;
+				grabOffset.x = 0;
 			}
 			if(!isMovableY){	
-				dimensions.y = 0;
+				grabOffset.y = 0;
 			}
-			targetPosition -= dimensions;			
+			targetPosition -= grabOffset;			
 			// Dead zone of 0.1 units stops jitter when the platform is already at the pointer.
 			if(Vector3.Distance(targetPosition, transform.position) > 0.1f){
-				float distX = Mathf.Abs(transform.position.y - targetPosition.y);
-				float distY = Mathf.Abs(transform.position.x - targetPosition.x);			
+				float distY = Mathf.Abs(transform.position.y - targetPosition.y);
+				float distX = Mathf.Abs(transform.position.x - targetPosition.x);			
 				// Splits a speed budget of 1 between axes by the ratio of distances; e.g. dx=4,
 				// dy=1 gives x=0.75, y=0.25, then scaled by 5.
-				velocity.x = distY > distX ? (1 - (distX / distY)) : distY / distX;						
+				velocity.x = distX > distY ? (1 - (distY / distX)) : distX / distY;						
 				velocity.y = 1 - velocity.x;						
 				velocity.x = transform.position.x > targetPosition.x ? -velocity.x : velocity.x;
 				velocity.y = transform.position.y > targetPosition.y ? -velocity.y : velocity.y;			

@@ -181,8 +181,8 @@ public class LevelTiledDoor : LevelObject
 		this.isOpened = false;
 		// The gap from the open to the closed height, so subtracting it each frame moves y toward the
 		// closed size.
-		float num = this.dimensionsOpen.y - this.dimensionsClose.y;
-		this.speed = new Vector2((this.dimensionsOpen.x - this.dimensionsClose.x) / this.completeTime, num / this.completeTime);
+		float heightGap = this.dimensionsOpen.y - this.dimensionsClose.y;
+		this.speed = new Vector2((this.dimensionsOpen.x - this.dimensionsClose.x) / this.completeTime, heightGap / this.completeTime);
 		UnityEngine.Debug.Log("this.dimensionsOpen.y = " + this.dimensionsOpen.y);
 		UnityEngine.Debug.Log("this.dimensionsClose.y = " + this.dimensionsClose.y);
 		if (this.isAnimateCollider)

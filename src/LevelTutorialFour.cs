@@ -7,8 +7,8 @@ using System;
 /// Opens the second gear door once both Star2 and Star3 are collected; Star1 never counts.
 /// </summary>
 public class LevelTutorialFour : MonoBehaviour {
-	private bool starOneIsCollected = false;
 	private bool starTwoIsCollected = false;
+	private bool starThreeIsCollected = false;
 
 	// Use this for initialization
 	void Start () {
@@ -21,10 +21,10 @@ public class LevelTutorialFour : MonoBehaviour {
 		if ((sender_in as LevelCollectableStar).name == "Star1")
 			return;
 		if ((sender_in as LevelCollectableStar).name == "Star2")		
-			this.starOneIsCollected = true;
-		if ((sender_in as LevelCollectableStar).name == "Star3")	
 			this.starTwoIsCollected = true;
-		if (this.starOneIsCollected && this.starTwoIsCollected) {
+		if ((sender_in as LevelCollectableStar).name == "Star3")	
+			this.starThreeIsCollected = true;
+		if (this.starTwoIsCollected && this.starThreeIsCollected) {
 			NotificationCenter.getI.postNotification("Activate_Gear_Door2", this);
 		}
 	

@@ -26,9 +26,9 @@ public class LevelsConfigManager
 	}
 	
 	private void loadLevelsConfig() {
-		TextAsset saves_template = (TextAsset)Resources.Load("levels_config", typeof(TextAsset));
+		TextAsset levels_template = (TextAsset)Resources.Load("levels_config", typeof(TextAsset));
 		_levelsConfig = new XmlDocument();
-		_levelsConfig.LoadXml(saves_template.text);
+		_levelsConfig.LoadXml(levels_template.text);
 	}
 	
 	/// <summary>
