@@ -121,26 +121,26 @@ public class LevelTiledDoor : LevelObject
 	public override void addEventsToNotificationCenter()
 	{
 		base.addEventsToNotificationCenter();
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.addCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 
 	protected override void removeEventsFromNotificationCenter()
 	{
 		base.removeEventsFromNotificationCenter();
-		if (this.levelItem.ownEventsEnable[0])
+		if (this.levelItem.ownEventsEnable[EVENT_OPEN_DOOR])
 		{
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[0], new NotificationCenter.callback(this.openDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_OPEN_DOOR], new NotificationCenter.callback(this.openDoor));
 		}
-		if (this.levelItem.ownEventsEnable[1])
+		if (this.levelItem.ownEventsEnable[EVENT_CLOSE_DOOR])
 		{
-			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[1], new NotificationCenter.callback(this.closeDoor));
+			NotificationCenter.getI.removeCallback(this.levelItem.ownEvents[EVENT_CLOSE_DOOR], new NotificationCenter.callback(this.closeDoor));
 		}
 	}
 
@@ -181,8 +181,8 @@ public class LevelTiledDoor : LevelObject
 		this.isOpened = false;
 		// The gap from the open to the closed height, so subtracting it each frame moves y toward the
 		// closed size.
-		float num = this.dimensionsOpen.y - this.dimensionsClose.y;
-		this.speed = new Vector2((this.dimensionsOpen.x - this.dimensionsClose.x) / this.completeTime, num / this.completeTime);
+		float heightGap = this.dimensionsOpen.y - this.dimensionsClose.y;
+		this.speed = new Vector2((this.dimensionsOpen.x - this.dimensionsClose.x) / this.completeTime, heightGap / this.completeTime);
 		UnityEngine.Debug.Log("this.dimensionsOpen.y = " + this.dimensionsOpen.y);
 		UnityEngine.Debug.Log("this.dimensionsClose.y = " + this.dimensionsClose.y);
 		if (this.isAnimateCollider)
