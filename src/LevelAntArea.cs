@@ -59,7 +59,7 @@ public class LevelAntArea : LevelObject
 	{
 		bool isTouchComplete = true;
 		
-		Vector2 point = (Vector2)tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 point = tk2dCamera.Instance.camera.ScreenToWorldPoint(Input.mousePosition);
 		// The test point uses the tapped x at the ant's height, so it checks the ant's path, not
 		// where the finger was.
 		point = new Vector2(point.x, ant.transform.position.y);

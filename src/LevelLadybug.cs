@@ -45,8 +45,8 @@ public class LevelLadybug : LevelMovablePlatform {
 	protected override void checkForEveryPoint(){		
 		// Flips when the next point lies on the side opposite the current facing.
 		if(
-			(float)((Vector3)nextPoint["point"]).x > transform.position.x && !isReversed || 
-			(float)((Vector3)nextPoint["point"]).x < transform.position.x && isReversed
+			((Vector3)nextPoint["point"]).x > transform.position.x && !isReversed || 
+			((Vector3)nextPoint["point"]).x < transform.position.x && isReversed
 			){						
 
 			toReverse();
@@ -54,7 +54,7 @@ public class LevelLadybug : LevelMovablePlatform {
 	}
 
 	protected override void checkAfterTheEndOfMove(){				
-		Invoke("startMove", (float)pointPause);
+		Invoke("startMove", pointPause);
 	}
 	void startMove(){
 		toMove(null);

@@ -82,7 +82,7 @@ public class LevelMagicFlyArea : LevelObject
 	private bool checkForColliders ()
 	{
 		bool result = true;
-		Vector2 camPosition = ((Vector2)tk2dCamera.Instance.camera.ScreenToWorldPoint (Input.mousePosition));
+		Vector2 camPosition = tk2dCamera.Instance.camera.ScreenToWorldPoint (Input.mousePosition);
 		camPosition = new Vector2 (camPosition.x, camPosition.y);
 		RaycastHit2D[] hits = Physics2D.RaycastAll (camPosition, Vector2.zero);
 
