@@ -139,17 +139,17 @@ public class LevelFireballWithShadow : LevelObject
 	/// </summary>
 	private IEnumerator attentionIterator()
 	{
-		bool s = false;
+		bool isRising = false;
 
 		while(true)
 		{
-			if(s)
+			if(isRising)
 			{
 				shadow.color += new Color(0, 0, 0, 0.01f);
 
 				if(shadow.color.a >= 1)
 				{
-					s = false;
+					isRising = false;
 				}
 			}
 			else
@@ -158,7 +158,7 @@ public class LevelFireballWithShadow : LevelObject
 				
 				if(shadow.color.a <= 0.7f)
 				{
-					s = true;
+					isRising = true;
 				}
 			}
 			
@@ -190,23 +190,23 @@ public class LevelFireballWithShadow : LevelObject
 	{
 		// The hero's colliders sit either one or two levels under the "bob" object, so both
 		// parents are checked.
-		BobController b = null;
+		BobController bob = null;
 
 		if(collider_in.transform.parent.name == "bob")
 		{
-			b = collider_in.transform.parent.GetComponent<BobController>();
+			bob = collider_in.transform.parent.GetComponent<BobController>();
 		}
 
 		if(collider_in.transform.parent.parent.name == "bob")
 		{
-			b = collider_in.transform.parent.parent.GetComponent<BobController>();
+			bob = collider_in.transform.parent.parent.GetComponent<BobController>();
 		}
 		
 		// An already failed hero is ignored, so the ball passes through rather than crashing on
 		// it.
-		if((b != null)&&(!b.isFailed))
+		if((bob != null)&&(!bob.isFailed))
 		{
-			b.fire();
+			bob.fire();
 			
 			crash();
 		}

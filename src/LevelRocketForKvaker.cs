@@ -142,18 +142,18 @@ public class LevelRocketForKvaker : LevelObject
 	
 	private IEnumerator attentionIterator ()
 	{
-		bool s = false;
+		bool isRising = false;
 		// Pulses alpha between 0.7 and 1 at 0.01 per frame until hideShadowIterator stops it.
 		while (true) {
-			if (s) {
+			if (isRising) {
 				shadow.color += new Color(0, 0, 0, .01f);
 				if (shadow.color.a >= 1) {
-					s = false;
+					isRising = false;
 				}
 			} else {
 				shadow.color += new Color(0, 0, 0, -.01f);
 				if (shadow.color.a <= .7f) {
-					s = true;
+					isRising = true;
 				}
 			}
 			yield return Time.deltaTime;
@@ -204,8 +204,8 @@ public class LevelRocketForKvaker : LevelObject
 			
 			toBoss = false;
 			
-			if (levelItem.sendEventsEnable[0]) {
-				NotificationCenter.getI.postNotification(levelItem.sendEvents[0], this);
+			if (levelItem.sendEventsEnable[EVENT_ON_CRASHED]) {
+				NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_ON_CRASHED], this);
 			}
 			Destroy(transform.parent.gameObject);
 			return;
