@@ -14,7 +14,7 @@ public class Level2FightingSkeletons : LevelObject
 
 	private LevelTrigger trigger;
 
-	private LevelTrigger triggerA;
+	private LevelTrigger achievementTrigger;
 
 	public override void configurate()
 	{
@@ -28,8 +28,8 @@ public class Level2FightingSkeletons : LevelObject
 		this.skeleton2.AnimationName = "2FightingSkeletons";
 		this.trigger = GameObject.Find("skeletons_trigger").GetComponent<LevelTrigger>();
 		this.trigger.onColliderEnter_evnt += new Action<Collider2D>(this.onTriggerEnter);
-		this.triggerA = GameObject.Find("achievement_trigger").GetComponent<LevelTrigger>();
-		this.triggerA.onColliderEnter_evnt += new Action<Collider2D>(this.onAchievementTriggerEnter);
+		this.achievementTrigger = GameObject.Find("achievement_trigger").GetComponent<LevelTrigger>();
+		this.achievementTrigger.onColliderEnter_evnt += new Action<Collider2D>(this.onAchievementTriggerEnter);
 	}
 
 	private void onTriggerEnter(Collider2D collider_in)
@@ -47,7 +47,7 @@ public class Level2FightingSkeletons : LevelObject
 		if (collider_in.name == "sensor" && collider_in.transform.parent.name == "bob")
 		{
 			// It only unsubscribes. Nothing else happens on entry here.
-			this.triggerA.onColliderEnter_evnt -= new Action<Collider2D>(this.onAchievementTriggerEnter);
+			this.achievementTrigger.onColliderEnter_evnt -= new Action<Collider2D>(this.onAchievementTriggerEnter);
 		}
 	}
 

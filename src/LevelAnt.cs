@@ -166,8 +166,8 @@ public class LevelAnt : LevelObject
 		// The flag is placed under the ant's feet, one unit in front in z, and any previous flag
 		// is removed.
 		Vector3 position = new Vector3(flagPosition_in.x, transform.position.y - 0.4f, transform.position.z - 1);
-		GameObject gameObject = Resources.Load("prefabs/level/ant_flag") as GameObject;
-		flag = Instantiate(gameObject, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
+		GameObject flagPrefab = Resources.Load("prefabs/level/ant_flag") as GameObject;
+		flag = Instantiate(flagPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity) as GameObject;
 		flag.transform.parent = GameObject.Find("level_container").transform;
 		flag.transform.position = position;
 		PlaySound("Ant_SettingFlag");

@@ -35,12 +35,12 @@ public class LevelDragonsFireball:LevelObject
 		targetPoint = targetPoint_in;
 		isMain = isMain_in;
 
-		Vector2 vec = correctToBob();
+		Vector2 vec = directionToTarget();
 
 		rigidbody2D.velocity = vec*speed;
 	}
 
-	Vector2 correctToBob()
+	Vector2 directionToTarget()
 	{
 
 		Transform bob = GameObject.Find ("bob").transform;

@@ -104,12 +104,12 @@ public class LevelWaveKvakerGenerator : MonoBehaviour {
 			// Lanes start falling in order: lane i gets its shadow after i/6 s and falls 4 s
 			// later, e.g. lane 3 at 0.5 s and 4.5 s.
 			var timeBeforeShadow = i*1f / 6f;
-			var warningShadow = newFireball.transform.FindChild("goFireball").gameObject;
+			var fallingFireball = newFireball.transform.FindChild("goFireball").gameObject;
 			// Shadow raised to y 7.5 and z -11.5 so it shows above the play area in front of other
 			// sprites.
-			warningShadow.transform.position = new Vector3(warningShadow.transform.position.x,7.5f,-11.5f);
-			warningShadow.GetComponent<LevelFireballWithShadow>().timeBeforeShadow = timeBeforeShadow;			
-			warningShadow.GetComponent<LevelFireballWithShadow>().timeBeforeFalling = timeBeforeShadow+4;
+			fallingFireball.transform.position = new Vector3(fallingFireball.transform.position.x,7.5f,-11.5f);
+			fallingFireball.GetComponent<LevelFireballWithShadow>().timeBeforeShadow = timeBeforeShadow;			
+			fallingFireball.GetComponent<LevelFireballWithShadow>().timeBeforeFalling = timeBeforeShadow+4;
 		}
 				isFireballsCreated = true;
     }
@@ -120,9 +120,9 @@ public class LevelWaveKvakerGenerator : MonoBehaviour {
         GameObject rocket = Instantiate(fireworks, position, Quaternion.identity) as GameObject;
 		rocket.transform.parent = GameObject.Find("level_container").transform;
         rocket.SetActive(true);
-        var warningShadow = rocket.transform.FindChild("Rocket").gameObject;
-        warningShadow.transform.position = new Vector3(warningShadow.transform.position.x,7.5f,-11.5f);
-        warningShadow.GetComponent<LevelRocketForKvaker>().timeBeforeShadow = 0.1f;
+        var fallingRocket = rocket.transform.FindChild("Rocket").gameObject;
+        fallingRocket.transform.position = new Vector3(fallingRocket.transform.position.x,7.5f,-11.5f);
+        fallingRocket.GetComponent<LevelRocketForKvaker>().timeBeforeShadow = 0.1f;
 		}
 
     int randomRocket(){

@@ -240,11 +240,11 @@ public class LevelWorm : LevelObject, ILevelEnemy
 		// again. The flip is saved before Reset and restored after it.
 		this.graphix.gameObject.SetActive(false);
 		this.checkSkin();
-		bool flag = this.graphix.skeleton.flipX;
+		bool isFlipped = this.graphix.skeleton.flipX;
 		this.graphix.loop = isLoop_in;
 		this.graphix.AnimationName = name_in;
 		this.graphix.Reset();
-		this.graphix.skeleton.flipX = flag;
+		this.graphix.skeleton.flipX = isFlipped;
 		this.graphix.gameObject.SetActive(true);
 	}
 
