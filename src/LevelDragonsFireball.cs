@@ -35,9 +35,7 @@ public class LevelDragonsFireball:LevelObject
 		targetPoint = targetPoint_in;
 		isMain = isMain_in;
 
-		Vector2 vec = directionToTarget();
-
-		rigidbody2D.velocity = vec*speed;
+		rigidbody2D.velocity = directionToTarget()*speed;
 	}
 
 	Vector2 directionToTarget()

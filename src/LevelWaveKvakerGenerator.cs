@@ -31,8 +31,7 @@ public class LevelWaveKvakerGenerator : MonoBehaviour {
         var part = (range[1] - range[0]) / (points);
         waypoints.Add(range[0]);
         for (int i = 1; i < points; i++) {           
-            var value_wp = range[0] + i * part;            
-            waypoints.Add(value_wp);
+            waypoints.Add(range[0] + i * part);
         }
         waypoints.Add(range[1]);
     }
