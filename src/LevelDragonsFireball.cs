@@ -35,12 +35,10 @@ public class LevelDragonsFireball:LevelObject
 		targetPoint = targetPoint_in;
 		isMain = isMain_in;
 
-		Vector2 vec = correctToBob();
-
-		rigidbody2D.velocity = vec*speed;
+		rigidbody2D.velocity = directionToTarget()*speed;
 	}
 
-	Vector2 correctToBob()
+	Vector2 directionToTarget()
 	{
 
 		Transform bob = GameObject.Find ("bob").transform;
