@@ -78,8 +78,8 @@ public class LevelPhysicsButton : LevelObject
 			return;
 		isPressed = true;
 		
-		if (levelItem.sendEventsEnable[EVENT_BUTTON_PRESS])
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_PRESS], this);
+		if (levelItem.sendEventsEnable[EVENT_BUTTON_IS_PRESSED])
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_IS_PRESSED], this);
 		if (levelItem.sendEventsEnable[EVENT_BUTTON_IS_CHANGED])
 			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_IS_CHANGED], this);
 
@@ -105,8 +105,8 @@ public class LevelPhysicsButton : LevelObject
 			return;
 		isPressed = false;
 		
-		if (levelItem.sendEventsEnable[EVENT_BUTTON_UNPRESS])
-			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_UNPRESS], this);
+		if (levelItem.sendEventsEnable[EVENT_BUTTON_IS_UNPRESSED])
+			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_IS_UNPRESSED], this);
 		if (levelItem.sendEventsEnable[EVENT_BUTTON_IS_CHANGED])
 			NotificationCenter.getI.postNotification(levelItem.sendEvents[EVENT_BUTTON_IS_CHANGED], this);
 		
