@@ -313,7 +313,7 @@ public class SavesManager
 		save();
 	}
 
-    public bool getSndPuzzleItemsNum(int chapterNum)
+    public bool getPuzzleSndPlayed(int chapterNum)
     {
         // Convert.ToBoolean accepts "True" or "false" in any case and throws on other text.
         return Convert.ToBoolean(saves.SelectSingleNode("//puzzles")
@@ -322,11 +322,11 @@ public class SavesManager
     }
 
 
-    public void setSndPuzzleItemsNum(int chapterNum, bool bln)
+    public void setPuzzleSndPlayed(int chapterNum, bool isPlayed)
     {
         saves.SelectSingleNode("//puzzles")
             .ChildNodes[chapterNum]
-            .Attributes["snd"].Value = Convert.ToString(bln);
+            .Attributes["snd"].Value = Convert.ToString(isPlayed);
         save();
     }
 

@@ -162,10 +162,10 @@ using UnityEngine;
     void showSkin()
     {
         // The completion sound plays once per chapter; the saved flag stops it repeating.
-        if (SavesManager.getI.getSndPuzzleItemsNum(SavesManager.getI.getCurrentChapter()) == false)
+        if (SavesManager.getI.getPuzzleSndPlayed(SavesManager.getI.getCurrentChapter()) == false)
         {
             SoundsManager.getI().callAction("puzzle_complete");
-            SavesManager.getI.setSndPuzzleItemsNum(SavesManager.getI.getCurrentChapter(), true);
+            SavesManager.getI.setPuzzleSndPlayed(SavesManager.getI.getCurrentChapter(), true);
         }
     }
 
